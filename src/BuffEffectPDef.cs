@@ -1,0 +1,7 @@
+public class BuffEffectPDef : DeOrBuffEffect
+{
+    internal BuffEffectPDef(bool usePercent, float value)
+    : base(string.Empty, true, usePercent, value)
+    {
+    }
+}

@@ -1,0 +1,27 @@
+/// <summary>
+/// 移动加速
+/// </summary>
+public class DebuffEffectMoveSpeed : DeOrBuffEffect
+{
+
+	#region Public
+
+	/// <summary>
+	/// The empty path means no particle spawns, so the head bar icon alone shows the effect;
+	/// usePercent and value are only stored.
+	/// </summary>
+	internal DebuffEffectMoveSpeed(bool usePercent, float value)
+		: base(string.Empty, false, usePercent, value)
+	{
+
+	}
+
+	internal override void SetInfo(Actor fromPlayer, ActorCombat.Combat combat, Actor toPlayer, float time)
+	{
+		base.SetInfo(fromPlayer, combat, toPlayer, time);
+		toPlayer.playerHeadBar.SetDebuffTime("Prefabs/UI/Icon_buff/pic_buff_01", time);
+	}
+
+	#endregion
+
+}

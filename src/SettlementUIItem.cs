@@ -1,0 +1,27 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using SoltaRen;
+
+public class SettlementUIItem : MonoBehaviour
+{
+    public Image photo;
+
+    public Text userName;
+    public Text totalOutput;
+    public Text getHurt;
+
+    public Slider outputSlider;
+    public Slider getHurtSlider;
+
+    internal void SetContent(SettlementData.PlayerData data, float allPlayerOutput, float allPlayerGetHurt)
+    {
+        photo.sprite = HeroResources.AvatarSprite(data.heroID);
+
+        userName.text = data.name;
+        totalOutput.text = "总输出:      " + Mathf.CeilToInt(data.totalOutput);
+        getHurt.text = "承受伤害:  " + Mathf.CeilToInt(data.totalGetHurt);
+        outputSlider.value = data.totalOutput / allPlayerOutput;
+        getHurtSlider.value = data.totalGetHurt / allPlayerGetHurt;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace SoltaRen {
+	public class HeroProperties : CreatureProperties {
+	}
+}
