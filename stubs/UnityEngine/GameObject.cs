@@ -1,0 +1,264 @@
+// Stand-in for the Unity engine's GameObject, Component, Behaviour and MonoBehaviour: hierarchy, activation,
+// components (RequireComponent), messages by name, coroutines and Invoke. Own code, written from the callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed partial class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool m_Active = true;
+        internal bool isTemplate;
+        internal bool dontDestroyOnLoad;
+        Transform m_Transform;
+        public int layer;
+        public string tag = "Untagged";
+        /// <summary>Stand-in only: the Resources path a prefab template was loaded from (copied by Instantiate).</summary>
+        public string resourcePath;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] types)
+        {
+            this.name = name;
+            m_Transform = new Transform();
+            m_Transform.gameObject = this;
+            components.Add(m_Transform);
+            isTemplate = PlayerLoop.buildingTemplate;
+            if (!isTemplate) PlayerLoop.objects.Add(this);
+            foreach (Type t in types) AddComponent(t);
+        }
+
+        public GameObject gameObject { get { return this; } }
+        public Transform transform { get { return m_Transform; } }
+        public bool activeSelf { get { return m_Active; } }
+        public bool activeInHierarchy
+        {
+            get { return m_Active && !isTemplate && !destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
+        }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public bool CompareTag(string t) { return tag == t; }
+
+        public void SetActive(bool value)
+        {
+            if (m_Active == value) return;
+            bool was = activeInHierarchy;
+            m_Active = value;
+            bool now = activeInHierarchy;
+            if (was && !now) PlayerLoop.Deactivate(this);
+            if (!was && now) PlayerLoop.AwakeTree(this);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            Component c = AddComponentRaw(type);
+            if (activeInHierarchy && !PlayerLoop.awakeSuspended) PlayerLoop.AwakeComponent(c);
+            return c;
+        }
+
+        internal Component AddComponentRaw(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type.IsInstanceOfType(m_Transform)) return m_Transform;
+                var rt = (Transform)Activator.CreateInstance(type, true);
+                rt.gameObject = this;
+                rt.CopyLocal(m_Transform);
+                m_Transform.ReplaceWith(rt);
+                components[0] = rt;
+                m_Transform = rt;
+                return rt;
+            }
+            for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+                foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), false))
+                    foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                        if (req != null && GetComponent(req) == null) AddComponentRaw(req);
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.gameObject = this;
+            components.Add(c);
+            if (c is MonoBehaviour && !isTemplate) PlayerLoop.behaviours.Add((MonoBehaviour)c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
+            return null;
+        }
+        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
+        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            var list = new List<Component>();
+            Collect(type, includeInactive, list);
+            return list.ToArray();
+        }
+        void Collect(Type type, bool includeInactive, List<Component> list)
+        {
+            if (!includeInactive && !activeInHierarchy && !isTemplate) return;
+            if (!includeInactive && isTemplate && !m_Active) return;
+            list.AddRange(GetComponents(type));
+            foreach (Transform child in m_Transform.children) child.gameObject.Collect(type, includeInactive, list);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = m_Transform; t != null; t = t.parent)
+            {
+                Component c = t.gameObject.GetComponent(typeof(T));
+                if (c != null) return (T)(object)c;
+            }
+            return default(T);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour) PlayerLoop.Send(c, methodName, value);
+        }
+
+        public static GameObject Find(string name)
+        {
+            string[] path = name.Trim('/').Split('/');
+            foreach (GameObject go in PlayerLoop.objects.ToArray())
+            {
+                if (go.destroyed || !go.activeInHierarchy || go.name != path[path.Length - 1]) continue;
+                Transform t = go.transform;
+                bool match = true;
+                for (int i = path.Length - 2; i >= 0 && match; i--)
+                {
+                    t = t.parent;
+                    match = t != null && t.name == path[i];
+                }
+                if (match && (!name.StartsWith("/") || t.parent == null)) return go;
+            }
+            return null;
+        }
+        public static GameObject FindWithTag(string tag)
+        {
+            return PlayerLoop.objects.FirstOrDefault(go => !go.destroyed && go.activeInHierarchy && go.tag == tag);
+        }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public partial class Component : Object
+    {
+        GameObject m_GameObject;
+        internal bool awoken, started, enabledState;
+        public GameObject gameObject { get { return m_GameObject; } internal set { m_GameObject = value; } }
+        public Transform transform { get { return m_GameObject.transform; } }
+        public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public bool CompareTag(string t) { return m_GameObject.tag == t; }
+        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+    }
+
+    public partial class Behaviour : Component
+    {
+        [SerializeField] internal bool m_Enabled = true;
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (this is MonoBehaviour && gameObject.activeInHierarchy && awoken) PlayerLoop.UpdateEnabled((MonoBehaviour)this);
+            }
+        }
+        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
+    }
+
+    public partial class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout = true;
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var routine = (IEnumerator)PlayerLoop.Send(this, methodName, value, false);
+            return routine == null ? null : PlayerLoop.StartCoroutine(this, routine, methodName);
+        }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.routine == routine); }
+        public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.methodName == methodName); }
+        public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
+
+        public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.owner == this); }
+        public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
+        public bool IsInvoking() { return PlayerLoop.invokes.Any(i => i.owner == this); }
+        public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Any(i => i.owner == this && i.method == methodName); }
+    }
+
+    public partial class YieldInstruction { }
+    public sealed partial class Coroutine : YieldInstruction
+    {
+        internal IEnumerator routine;
+        internal MonoBehaviour owner;
+        internal string methodName;
+        internal bool done;
+        internal float waitUntil;
+        internal bool endOfFrame;
+        internal Coroutine waitFor;
+    }
+    public sealed partial class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+    public sealed partial class WaitForEndOfFrame : YieldInstruction { }
+    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
+    public abstract partial class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return !predicate(); } }
+    }
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return predicate(); } }
+    }
+}
