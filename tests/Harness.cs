@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts each test as a fresh start of the player would: nothing loaded, an empty data folder.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "argame-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataDir);
+        PlayerLoop.Reset();
+    }
+
+    protected static void LoadScene(string name)
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrame();
+    }
+
+    public virtual void Dispose()
+    {
+        PlayerLoop.Reset();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+}
