@@ -39,6 +39,8 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             PlayerLoop.ScheduleDestroy(obj, t);
         }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0); }
+        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { PlayerLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
