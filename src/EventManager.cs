@@ -7,8 +7,6 @@
  */
 using System.Collections.Generic;
 
-public delegate void Delegate0();
-public delegate void Delegate1(params object[] args);
 
 public class EventManager
 {

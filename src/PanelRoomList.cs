@@ -1,9 +1,7 @@
 using Net;
-using Net.Battle;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Tools;
 using UnityEngine;
 using UnityEngine.UI;
 

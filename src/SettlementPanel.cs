@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SoltaRen;
-using DG.Tweening;
 
 public class SettlementPanel : MonoBehaviour
 {

@@ -23,7 +23,7 @@ public class SkillInfoPanel : MonoBehaviour {
 
         skillDetails.text = skill.description;
 
-        if (skill.damageType == SoltaRen.HeroSkill.DamageType.None) {
+        if (skill.damageType == SoltaRen.HeroSkill.kDamageTypeNone) {
             if (skill.hasControlEffect) {
                 skillType0.gameObject.SetActive(true);
                 skillType0.sprite = controlSprite;
@@ -33,11 +33,11 @@ public class SkillInfoPanel : MonoBehaviour {
             skillType1.gameObject.SetActive(false);
         } else {
             skillType0.gameObject.SetActive(true);
-            if (skill.damageType == SoltaRen.HeroSkill.DamageType.Physical) {
+            if (skill.damageType == SoltaRen.HeroSkill.kDamageTypePhysical) {
                 skillType0.sprite = physicalSprite;
-            } else if (skill.damageType == SoltaRen.HeroSkill.DamageType.Magical) {
+            } else if (skill.damageType == SoltaRen.HeroSkill.kDamageTypeMagical) {
                 skillType0.sprite = magicalSprite;
-            } else if (skill.damageType == SoltaRen.HeroSkill.DamageType.Real) {
+            } else if (skill.damageType == SoltaRen.HeroSkill.kDamageTypeReal) {
                 skillType0.sprite = realSprite;
             } else {
                 Debug.LogError("Unhandled skill damage type: " + skill.damageType);

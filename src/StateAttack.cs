@@ -353,7 +353,7 @@ class StateAttack : State
 	//根据自己的buff情况对伤害进行额外加成
 	private void ExtraHurtFromBuff(ref HurtData hurtData){
 		for (int i = 0; i < actor.buffs.Count; i++) {		//遍历所有buff
-			List<DeOrBuffEffect> effs = actor.buffs [i].effects;		//对此buff下所有效果
+			DeOrBuffEffect[] effs = actor.buffs [i].effects;		//对此buff下所有效果
 			foreach (var item in effs) {				
 				if (item.GetType () == typeof(BuffEffectNorAtkExtraPHurt)) {			//遍历matk buff效果类型
 					if (item.usePercent) {		//matk buff效果为百分比类型
