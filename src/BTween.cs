@@ -27,6 +27,9 @@ public class BTween : MonoBehaviour
 
     //每种补间的版本号，新补间开始时旧的停止
     private int[] versions = new int[6];
+    private bool[] running = new bool[6];
+    //抖动前的位置
+    private Vector3 shakeOrigin;
 
     // ==================Scale===================
     public static void Scale(Transform trans, Vector3 scale)
@@ -140,7 +143,11 @@ public class BTween : MonoBehaviour
     public static void Shake(Transform trans, float strength, float time)
     {
         BTween tween = Stop(trans, kShake);
-        Vector3 origin = tween ? tween.shakeOrigin : trans.localPosition;
+        if (tween && tween.running[kShake])
+        {
+            trans.localPosition = tween.shakeOrigin;
+        }
+        Vector3 origin = trans.localPosition;
         tween = Run(trans, kShake, time, EaseType.Linear, null, t =>
         {
             float range = strength * (1 - t);
@@ -148,8 +155,6 @@ public class BTween : MonoBehaviour
         });
         tween.shakeOrigin = origin;
     }
-
-    private Vector3 shakeOrigin;
 
     // ==================Parabola===================
     //从当前位置沿抛物线飞到dst，最高点比直线高height
@@ -196,6 +201,7 @@ public class BTween : MonoBehaviour
             tween = trans.gameObject.AddComponent<BTween>();
         }
         int version = ++tween.versions[kind];
+        tween.running[kind] = true;
         tween.StartCoroutine(tween.Play(kind, version, time, delay, easeType, onComplete, apply));
         return tween;
     }
@@ -222,6 +228,7 @@ public class BTween : MonoBehaviour
             yield break;
         }
         apply(1);
+        running[kind] = false;
         if (onComplete != null)
         {
             onComplete();
