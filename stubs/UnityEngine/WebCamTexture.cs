@@ -2,8 +2,8 @@
  * Stands in for the camera device (Unity's WebCamTexture). The camera "sees" the image file last
  * given to SetImage (the host's typed `camera FILE`): a PNG, 8-bit RGB/RGBA/grey(+alpha) or
  * 1/2/4/8-bit grey/palette, not interlaced. A playing camera delivers a new frame when it starts
- * and whenever a new image is set (didUpdateThisFrame is true in that frame); GetPixels32 gives
- * the frame bottom row first, as Unity does.
+ * and whenever a new image is set (didUpdateThisFrame is true in that frame, and width/height
+ * are the frame's from then on); GetPixels32 gives the frame bottom row first, as Unity does.
  */
 using System;
 using System.IO;
@@ -11,7 +11,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public partial class WebCamTexture
+    public partial class WebCamTexture : Texture
     {
         private static readonly object imageLock = new object();
         private static Color32[] image;
@@ -21,7 +21,11 @@ namespace UnityEngine
         private int seenVersion = -1;
         private int updateFrame = -1;
         private Color32[] frame;
-        private int frameWidth, frameHeight;
+
+        public WebCamTexture()
+        {
+            width = height = 16; // until the first frame, as the engine reports
+        }
 
         /// <summary>Puts the image in this file in front of the camera (null: nothing).</summary>
         public static void SetImage(string file)
@@ -43,10 +47,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return playing; } }
 
-        public int width { get { Refresh(); return frame != null ? frameWidth : 16; } }
-
-        public int height { get { Refresh(); return frame != null ? frameHeight : 16; } }
-
         public bool didUpdateThisFrame { get { Refresh(); return updateFrame == Time.frameCount; } }
 
         public void Play()
@@ -67,8 +67,7 @@ namespace UnityEngine
         public Color32[] GetPixels32()
         {
             Refresh();
-            int w = width, h = height;
-            Color32[] copy = new Color32[w * h];
+            Color32[] copy = new Color32[width * height];
             if (frame != null)
             {
                 Array.Copy(frame, copy, copy.Length);
@@ -89,8 +88,11 @@ namespace UnityEngine
                     seenVersion = imageVersion;
                     updateFrame = Time.frameCount;
                     frame = image;
-                    frameWidth = imageWidth;
-                    frameHeight = imageHeight;
+                    if (image != null)
+                    {
+                        width = imageWidth;
+                        height = imageHeight;
+                    }
                 }
             }
         }
