@@ -105,6 +105,7 @@ public static class Program
                     Input.SimulateKey(key, false);
                     break;
                 }
+            case "camera": WebCamTexture.SetImage(rest); break;
             default: Console.WriteLine("! unknown command: " + line); break;
         }
         return 0;
