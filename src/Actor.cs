@@ -9,7 +9,7 @@ using System.Collections.Generic;
 [RequireComponent(typeof(ActorCombat))]
 [RequireComponent(typeof(Animator))]
 [RequireComponent(typeof(StateController))]
-public class Actor : NetworkBehaviour
+public partial class Actor : NetworkBehaviour
 {
     internal Transform trans;
     internal Animator animator;

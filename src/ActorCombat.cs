@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections.Generic;
 
-public class ActorCombat : NetworkBehaviour {
+public partial class ActorCombat : NetworkBehaviour {
 	[System.Serializable]
 	public class Combat{
 		public Type type;
@@ -132,7 +132,7 @@ public class ActorCombat : NetworkBehaviour {
 	internal void CmdCreateHurtEffect(bool isHit, int combatNum, uint[] targetNetIds, 
 		Vector3 shooterFrontPos, HurtData hurtData, float atkRange)
 	{
-		RpcCreateHurtEffect (isHit, combatNum, targetNetIds, shooterFrontPos, hurtData, atkRange);
+		CallRpcCreateHurtEffect (isHit, combatNum, targetNetIds, shooterFrontPos, hurtData, atkRange);
 	}
 	[ClientRpc]
 	private void RpcCreateHurtEffect(bool isHit, int combatNum, uint[] targetNetIds, 
@@ -278,7 +278,7 @@ public class ActorCombat : NetworkBehaviour {
 	[Command]
 	internal void CmdSecondShoot(Vector3 createPos, uint[] targetNetIds, HurtData hurtData, float atkRange)
 	{
-		RpcSecondShoot (createPos, targetNetIds, hurtData, atkRange);
+		CallRpcSecondShoot (createPos, targetNetIds, hurtData, atkRange);
 	}
 	[ClientRpc]
 	private void RpcSecondShoot(Vector3 createPos, uint[] targetNetIds, HurtData hurtData, float atkRange)

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 //角色属性
-public class ActorProperties : NetworkBehaviour {
+public partial class ActorProperties : NetworkBehaviour {
 	[SyncVar]
 	protected float hp;
 	[SyncVar]
@@ -80,7 +80,7 @@ public class ActorProperties : NetworkBehaviour {
 	internal void SetHPDamage(float damage)
 	{
 		if (hasAuthority) {
-            CmdSetHPDamage(damage);
+            CallCmdSetHPDamage(damage);
 		}
 	}
 	[Command]
@@ -100,7 +100,7 @@ public class ActorProperties : NetworkBehaviour {
 	
 		if (hp <= 0f && !hasDie) 
 		{
-			RpcSetDie ();
+			CallRpcSetDie ();
 		}
 	}
 	[ClientRpc]
@@ -121,7 +121,7 @@ public class ActorProperties : NetworkBehaviour {
 					mp = 0f;
 					UIBattle.instance.heroCtrlUI.skills [skillNum].Lock (true);
 				}
-				CmdSetMP (mp);
+				CallCmdSetMP (mp);
 			}
 		}
     }

@@ -11,7 +11,7 @@ using SoltaRen;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public class BattleController : NetworkBehaviour
+public partial class BattleController : NetworkBehaviour
 {
 	/// <summary>
 	/// Set by the first controller to reach PreStartClient and cleared in OnNetworkDestroy; a
@@ -142,12 +142,12 @@ public class BattleController : NetworkBehaviour
             {
                 this.battleState.SetBattleState(BattleState.kBattleStateEnded);
                 this.winTeam = killerTeam;
-                RpcEndBattle(killerTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
+                CallRpcEndBattle(killerTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
             }
         }
         else
         {
-            RpcStartRespawnCountDown(deadPlayer.uid);
+            CallRpcStartRespawnCountDown(deadPlayer.uid);
         }
     }
 
@@ -187,11 +187,11 @@ public class BattleController : NetworkBehaviour
 				{
                     if (this.startWithCountingDown)
                     {
-                        this.RpcStartBattle();
+                        this.CallRpcStartBattle();
                     }
                     else
                     {
-                        this.RpcStartBattleImmediately();
+                        this.CallRpcStartBattleImmediately();
                     }
 				}
 			}
@@ -237,7 +237,7 @@ public class BattleController : NetworkBehaviour
         if (this.battleState.IsEnded() == false)
         {
             this.battleState.SetBattleState(BattleState.kBattleStateEnded);
-            RpcEndBattle(this.winTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
+            CallRpcEndBattle(this.winTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
         }
     }
 
@@ -357,7 +357,7 @@ public class BattleController : NetworkBehaviour
 		{
 			// A monster kill scores for neither team; it only starts the victim's respawn
 			// countdown.
-			this.RpcStartRespawnCountDown(deadPlayerUid);
+			this.CallRpcStartRespawnCountDown(deadPlayerUid);
 		}
 	}
 }

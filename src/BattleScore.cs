@@ -8,7 +8,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 
-public class BattleScore : NetworkBehaviour
+public partial class BattleScore : NetworkBehaviour
 {
     private const int kWinScore = 3;
 
@@ -92,7 +92,7 @@ public class BattleScore : NetworkBehaviour
             return;
         }
 
-        RpcUpdateScoreOnClient(score, team);
+        CallRpcUpdateScoreOnClient(score, team);
     }
 
     [Server]

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 [RequireComponent(typeof(SphereCollider))]
-public class HPKit : NetworkBehaviour
+public partial class HPKit : NetworkBehaviour
 {
     public MeshRenderer _renderer;
     public ParticleSystem effect;
@@ -49,7 +49,7 @@ public class HPKit : NetworkBehaviour
             {
                 Vector3 pos = Random.Range(0, 2) == 0 ? pos1 : pos2;
                 Show(true, pos);
-                RpcShow(true, pos);
+                CallRpcShow(true, pos);
                 timer = 0;
                 if(!hasAdd)
                 {
@@ -72,8 +72,8 @@ public class HPKit : NetworkBehaviour
                 if (!player.playerProperties.IsHPFull || !player.playerProperties.IsMPFull)
                 {
                     Show(false, transform.position);
-                    RpcShow(false, transform.position);
-                    player.playerProperties.RpcAddOneMedicalBuff();
+                    CallRpcShow(false, transform.position);
+                    player.playerProperties.CallRpcAddOneMedicalBuff();
                 }
             }
         }

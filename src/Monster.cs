@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 [RequireComponent(typeof(MonsterProperties))]
-public class Monster : Actor
+public partial class Monster : Actor
 {
 	public SphereCollider combatTrigger;
 	public int monsterType=1;

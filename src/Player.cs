@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 [RequireComponent(typeof(PlayerProperties))]
-public class Player : Actor
+public partial class Player : Actor
 {
 	private static Player myHero;
 	internal PlayerProperties playerProperties;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using SoltaRen;
 
-public class PlayerProperties : ActorProperties
+public partial class PlayerProperties : ActorProperties
 {
     internal const float cutRatio = 600;
 
@@ -376,7 +376,7 @@ public class PlayerProperties : ActorProperties
         extraData.team = NetworkServer.active ? 0 : 1;
         extraData.maxHP = properties.maxHP;
         extraData.maxMP = properties.maxMP;
-        CmdInitPropertiesToServer(extraData);
+        CallCmdInitPropertiesToServer(extraData);
     }
 
     //发送添加签名到所有主机的方法
@@ -396,7 +396,7 @@ public class PlayerProperties : ActorProperties
     {
         if (isServer)
         {
-            RpcBroadcastExtraData(extraData);
+            CallRpcBroadcastExtraData(extraData);
         }
     }
 
@@ -423,7 +423,7 @@ public class PlayerProperties : ActorProperties
             //如果自己是本地操控玩家，向服务器发送自己当前的血量和魔法
             if (actor.isLocalPlayer)
             {
-                CmdInitHPMP();
+                CallCmdInitHPMP();
             }
             hasReceiveExtraData = true;
         }
@@ -437,7 +437,7 @@ public class PlayerProperties : ActorProperties
     {
         hp = extraData.maxHP;
         mp = extraData.maxMP;
-        RpcInitHeadBar(extraData.maxHP, extraData.maxMP);
+        CallRpcInitHeadBar(extraData.maxHP, extraData.maxMP);
         hasDie = false;
     }
 
@@ -469,14 +469,14 @@ public class PlayerProperties : ActorProperties
                 {
                     hp = properties.maxHP;
                 }
-                CmdSetHP(hp);
+                CallCmdSetHP(hp);
                 //服务器更改魔法值
                 mp = mp + properties.mpRecoverPerSecond * 5;
                 if (mp > properties.maxMP)
                 {
                     mp = properties.maxMP;
                 }
-                CmdSetMP(mp);
+                CallCmdSetMP(mp);
 
                 //没蓝技能图片变化
                 for (int i = 1; i <= 3; i++)
@@ -502,7 +502,7 @@ public class PlayerProperties : ActorProperties
         if (isLocalPlayer)
         {
             hp = hp + properties.maxHP * percentValue * 0.01f;
-            CmdSetHP(hp);
+            CallCmdSetHP(hp);
         }
     }
 
@@ -511,7 +511,7 @@ public class PlayerProperties : ActorProperties
         if (isLocalPlayer)
         {
             mp = mp + properties.maxMP * percentValue * 0.01f;
-            CmdSetMP(mp);
+            CallCmdSetMP(mp);
         }
     }
 

@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 /// <summary>
 /// 状态控制器，用来控制角色的状态(行为)
 /// </summary>
-public class StateController : NetworkBehaviour
+public partial class StateController : NetworkBehaviour
 {
 	
 	internal State currState;						//当前状态

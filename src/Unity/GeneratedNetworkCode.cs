@@ -34,7 +34,7 @@ namespace Unity
         
         public static HurtData _ReadHurtData_None(NetworkReader reader)
         {
-            HurtData result = default(HurtData);
+            HurtData result = new HurtData();
             // Enums travel as full 32-bit ints while skillNum uses the packed variable-length
             // encoding; this must mirror _WriteHurtData_None field for field.
             result.stateEnum = (StateController.StateEnum)reader.ReadInt32();

@@ -28,8 +28,8 @@ namespace UnityEngine.Networking
         static readonly Dictionary<int, Invoker> s_Rpcs = new Dictionary<int, Invoker>();
         static readonly Dictionary<Type, FieldInfo[]> s_SyncFields = new Dictionary<Type, FieldInfo[]>();
 
-        NetworkIdentity m_Identity;
-        object[] m_SyncSnapshot;
+        [NonSerialized] NetworkIdentity m_Identity;
+        [NonSerialized] object[] m_SyncSnapshot;
 
         NetworkIdentity identity
         {
@@ -50,8 +50,8 @@ namespace UnityEngine.Networking
         public NetworkConnection connectionToServer { get { return identity.connectionToServer; } }
         public NetworkConnection connectionToClient { get { return identity.connectionToClient; } }
 
-        public uint syncVarDirtyBits { get; internal set; }
-        protected bool syncVarHookGuard { get; set; }
+        [field: NonSerialized] public uint syncVarDirtyBits { get; internal set; }
+        [field: NonSerialized] protected bool syncVarHookGuard { get; set; }
 
         public virtual void OnStartServer() { }
         public virtual void PreStartClient() { }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking.NetworkIdentity (UNet): the network id of a GameObject and
 // its roles on this machine. assetId is the Resources path its prefab was loaded from; a scene object
 // gets a scene id (its place among the scene's networked objects, from 1).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Networking
@@ -11,23 +12,24 @@ namespace UnityEngine.Networking
         // Players' own client has authority over them (as the game's hero prefabs are set up).
         public bool localPlayerAuthority = true;
 
-        NetworkBehaviour[] m_Behaviours;
-        bool m_Destroyed;
+        // Runtime state: not copied by Instantiate.
+        [NonSerialized] NetworkBehaviour[] m_Behaviours;
+        [NonSerialized] bool m_Destroyed;
 
-        public NetworkInstanceId netId { get; internal set; }
+        [field: NonSerialized] public NetworkInstanceId netId { get; internal set; }
         public string assetId { get { return gameObject.resourcePath; } }
-        public bool isServer { get; internal set; }
-        public bool isClient { get; internal set; }
-        public bool isLocalPlayer { get; internal set; }
-        public short playerControllerId { get; internal set; }
-        public NetworkConnection connectionToServer { get; internal set; }
-        public NetworkConnection connectionToClient { get; internal set; }
-        public NetworkConnection clientAuthorityOwner { get; internal set; }
+        [field: NonSerialized] public bool isServer { get; internal set; }
+        [field: NonSerialized] public bool isClient { get; internal set; }
+        [field: NonSerialized] public bool isLocalPlayer { get; internal set; }
+        [field: NonSerialized] public short playerControllerId { get; internal set; }
+        [field: NonSerialized] public NetworkConnection connectionToServer { get; internal set; }
+        [field: NonSerialized] public NetworkConnection connectionToClient { get; internal set; }
+        [field: NonSerialized] public NetworkConnection clientAuthorityOwner { get; internal set; }
 
-        internal uint sceneId;
-        internal bool isPlayer;
-        internal bool clientAuthority;
-        internal bool clientHasAuthority;
+        [NonSerialized] internal uint sceneId;
+        [NonSerialized] internal bool isPlayer;
+        [NonSerialized] internal bool clientAuthority;
+        [NonSerialized] internal bool clientHasAuthority;
 
         internal bool ownerHasAuthority { get { return clientAuthority || (isPlayer && localPlayerAuthority); } }
 
