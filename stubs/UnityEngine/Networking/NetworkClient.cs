@@ -79,37 +79,43 @@ namespace UnityEngine.Networking
             while (m_Connection != null && !m_Connection.closed && m_Connection.inbox.TryDequeue(out p))
             {
                 handled++;
-                NetworkMessage msg = NetworkLoop.Message(p.msgType, m_Connection, p.data);
-                switch (p.msgType)
-                {
-                    case MsgType.NetworkInfo:
-                        m_Connection.connectionId = (int)msg.reader.ReadPackedUInt32();
-                        m_Connection.connected = true;
-                        msg.msgType = MsgType.Connect;
-                        break;
-                    case MsgType.Disconnect:
-                        m_Connection.Disconnect();
-                        ClientScene.ConnectionLost(m_Connection);
-                        break;
-                    case MsgType.ObjectSpawn:
-                    case MsgType.ObjectSpawnScene:
-                    case MsgType.ObjectDestroy:
-                    case MsgType.UpdateVars:
-                    case MsgType.Rpc:
-                        ClientScene.Handle(msg);
-                        continue;
-                }
-                NetworkMessageDelegate handler;
-                if (handlers.TryGetValue(msg.msgType, out handler))
-                {
-                    handler(msg);
-                }
-                else if (msg.msgType != MsgType.Connect && msg.msgType != MsgType.Disconnect)
-                {
-                    Debug.LogError("NetworkClient: unknown message type " + msg.msgType);
-                }
+                try { Handle(p); }
+                catch (System.Exception e) { Debug.LogException(e); }
             }
             return handled;
+        }
+
+        void Handle(Packet p)
+        {
+            NetworkMessage msg = NetworkLoop.Message(p.msgType, m_Connection, p.data);
+            switch (p.msgType)
+            {
+                case MsgType.NetworkInfo:
+                    m_Connection.connectionId = (int)msg.reader.ReadPackedUInt32();
+                    m_Connection.connected = true;
+                    msg.msgType = MsgType.Connect;
+                    break;
+                case MsgType.Disconnect:
+                    m_Connection.Disconnect();
+                    ClientScene.ConnectionLost(m_Connection);
+                    break;
+                case MsgType.ObjectSpawn:
+                case MsgType.ObjectSpawnScene:
+                case MsgType.ObjectDestroy:
+                case MsgType.UpdateVars:
+                case MsgType.Rpc:
+                    ClientScene.Handle(msg);
+                    return;
+            }
+            NetworkMessageDelegate handler;
+            if (handlers.TryGetValue(msg.msgType, out handler))
+            {
+                handler(msg);
+            }
+            else if (msg.msgType != MsgType.Connect && msg.msgType != MsgType.Disconnect)
+            {
+                Debug.LogError("NetworkClient: unknown message type " + msg.msgType);
+            }
         }
     }
 }

@@ -210,7 +210,8 @@ namespace UnityEngine.Networking
                 while (conn != null && !conn.closed && conn.inbox.TryDequeue(out p))
                 {
                     handled++;
-                    Handle(conn, p);
+                    try { Handle(conn, p); }
+                    catch (Exception e) { Debug.LogException(e); }
                 }
             }
             return handled;
