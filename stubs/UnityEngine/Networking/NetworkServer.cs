@@ -36,31 +36,31 @@ namespace UnityEngine.Networking
             IPAddress lan = IPAddress.Parse(Network.player.ipAddress);
             if (!IPAddress.IsLoopback(lan)) addresses.Add(lan);
             ConcurrentQueue<TcpClient> accepted = s_Accepted = new ConcurrentQueue<TcpClient>();
-            try
+            foreach (IPAddress address in addresses)
             {
-                foreach (IPAddress address in addresses)
+                TcpListener listener = new TcpListener(address, serverPort);
+                try
                 {
-                    TcpListener listener = new TcpListener(address, serverPort);
                     listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                     listener.Start();
-                    s_Listeners.Add(listener);
-                    Thread t = new Thread(() =>
-                    {
-                        try
-                        {
-                            while (true) accepted.Enqueue(listener.AcceptTcpClient());
-                        }
-                        catch (Exception) { }
-                    });
-                    t.IsBackground = true;
-                    t.Start();
                 }
-            }
-            catch (SocketException e)
-            {
-                Debug.LogError("NetworkServer.Listen(" + serverPort + ") failed: " + e.Message);
-                StopListening();
-                return false;
+                catch (SocketException e)
+                {
+                    Debug.LogError("NetworkServer.Listen(" + address + ":" + serverPort + ") failed: " + e.Message);
+                    if (s_Listeners.Count > 0) continue;
+                    return false;
+                }
+                s_Listeners.Add(listener);
+                Thread t = new Thread(() =>
+                {
+                    try
+                    {
+                        while (true) accepted.Enqueue(listener.AcceptTcpClient());
+                    }
+                    catch (Exception) { }
+                });
+                t.IsBackground = true;
+                t.Start();
             }
             if (s_Connections.Count == 0) s_Connections.Add(null);   // slot 0 is the host's own client
             active = true;
