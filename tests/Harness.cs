@@ -13,6 +13,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataDir);
+        Environment.SetEnvironmentVariable("LAN_ADDRESS", "127.0.0.1");
+        Environment.SetEnvironmentVariable("BROADCAST_ADDRESS", "127.255.255.255");
         PlayerLoop.Reset();
     }
 

@@ -69,6 +69,7 @@ namespace UnityEngine
         public bool isKinematic;
         public float mass = 1;
         public float drag;
+        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
         public void AddForce(Vector3 force) { velocity += force / mass; }
         public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? force : force / mass; }
     }
@@ -229,6 +230,7 @@ namespace UnityEngine
     {
         public bool playOnAwake = true;
         public float duration = 1f;
+        public Color startColor = Color.white;
         public bool loop;
         bool playing;
         float startedAt;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Network / NetworkPlayer (legacy networking): only this host's address,
-// the first non-loopback IPv4 address of an interface that is up, else 127.0.0.1.
+// the setting LAN_ADDRESS, else the first non-loopback IPv4 address of an interface that is up, else 127.0.0.1.
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
@@ -17,6 +17,8 @@ namespace UnityEngine
             get
             {
                 NetworkPlayer p = new NetworkPlayer();
+                p.ipAddress = System.Environment.GetEnvironmentVariable("LAN_ADDRESS");
+                if (!string.IsNullOrEmpty(p.ipAddress)) return p;
                 p.ipAddress = "127.0.0.1";
                 foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
                 {
