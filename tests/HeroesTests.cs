@@ -55,7 +55,7 @@ public class HeroesTests : GameTest
         Assert.Equal("CD:  14 秒", Text("SkillCD"));
         Assert.Equal("法术消耗:  120", Text("SkillCost"));
         skill.OnPointerUp(new PointerEventData(null));
-        Assert.Empty(PlayerLoop.SceneObjects().Where(o => o.activeInHierarchy && o.name == "SkillInfoPanel"));
+        Assert.False(Find("PanelHeroDetails").GetComponent<PanelHeroDetails>().skillInfoPanel.gameObject.activeSelf);
 
         Tap(Find("BtnNextHero"));
         Assert.Equal("3900", Text("HP"));
