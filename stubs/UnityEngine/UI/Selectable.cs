@@ -82,12 +82,18 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
         [SerializeField] Text m_TextComponent;
         [SerializeField] Graphic m_Placeholder;
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
+        // Raised with the text when the user finishes editing (the host's typed `type`).
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
         public string text
         {
