@@ -40,6 +40,8 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         UnityEngine.SceneManagement.SceneManager.LoadScene("Launch");
+        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrame();
         var clock = Stopwatch.StartNew();
         long frame = 0;
         float waitUntil = 0;
@@ -48,7 +50,8 @@ public static class Program
             string command;
             if (Time.time >= waitUntil && commands.TryTake(out command))
             {
-                try { waitUntil = Run(command.Trim()); }
+                // A command acts at the next frame; the next one waits until a scene it loads has started.
+                try { waitUntil = Math.Max(Run(command.Trim()), Time.time + 2.5f / 60f); }
                 catch (Exception e) { Console.WriteLine("! " + command + ": " + e.Message); }
             }
             else if (inputEnded && commands.Count == 0 && Time.time >= waitUntil) break;
@@ -172,7 +175,7 @@ public static class Program
                     if (ev == null) continue;
                     for (int i = 0; i < ev.GetPersistentEventCount(); i++)
                     {
-                        Object target = ev.GetPersistentTarget(i);
+                        UnityEngine.Object target = ev.GetPersistentTarget(i);
                         if (target != null && target.GetType().Name == type && ev.GetPersistentMethodName(i) == method) wired.Add(go);
                     }
                 }
@@ -227,7 +230,7 @@ public static class Program
             {
                 var img = (Image)c;
                 sb.Append(" image=" + (img.sprite != null ? img.sprite.name : "none"));
-                if (img.material != null && img.material.name != "Default-Material") sb.Append(" material=" + img.material.name);
+                if (img.material != null && img.material != Graphic.defaultGraphicMaterial) sb.Append(" material=" + img.material.name);
                 if (img.color != Color.white) sb.Append(" color=" + img.color);
                 if (img.fillAmount < 1) sb.Append(" fill=" + img.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
             }

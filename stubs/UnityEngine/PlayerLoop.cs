@@ -22,7 +22,7 @@ namespace UnityEngine
         /// <summary>Raised at the start of every frame, on the main thread (the network layer pumps its messages here).</summary>
         public static event Action BeforeUpdate;
         public static int frameCount { get; private set; }
-        public static bool quitRequested { get; internal set; }
+        public static bool quitRequested { get; set; }
 
         internal class InvokeCall { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
@@ -104,6 +104,7 @@ namespace UnityEngine
                 if (go.activeInHierarchy) Deactivate(go);
                 foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 foreach (Component c in go.components.ToArray()) DestroyComponent(c, false);
+                foreach (Component c in go.components) c.destroyed = true;
                 go.destroyed = true;
                 if (go.transform.m_Parent != null) go.transform.m_Parent.children.Remove(go.transform);
                 return;
@@ -113,6 +114,7 @@ namespace UnityEngine
             {
                 if (comp is Transform) return;
                 DestroyComponent(comp, true);
+                comp.destroyed = true;
                 comp.gameObject.components.Remove(comp);
                 return;
             }
@@ -129,7 +131,6 @@ namespace UnityEngine
                 coroutines.RemoveAll(co => co.owner == b);
                 invokes.RemoveAll(i => i.owner == b);
             }
-            c.destroyed = true;
         }
 
         internal struct Suspension : IDisposable
