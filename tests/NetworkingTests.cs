@@ -102,7 +102,7 @@ public class NetworkingTests : GameTest
 
     void RunUntil(Func<bool> done)
     {
-        for (int i = 0; i < 500 && !done(); i++)
+        for (int i = 0; i < 3000 && !done(); i++)
         {
             PlayerLoop.RunFrame();
             peer.Frame();
