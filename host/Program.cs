@@ -16,7 +16,6 @@ using UnityEngine.UI;
 public static class Program
 {
     static readonly BlockingCollection<string> commands = new BlockingCollection<string>();
-    static readonly Dictionary<string, PointerEventData> held = new Dictionary<string, PointerEventData>();
     static bool inputEnded;
 
     public static int Main(string[] args)
@@ -79,19 +78,16 @@ public static class Program
                 if (words[0].Contains(".") && Find(words[0]) == null) TapHandler(words[0], words.Length > 1 ? words[1] : null);
                 else Tap(Need(words[0]));
                 break;
-            case "press": Press(Need(words[0]), words[0]); break;
-            case "release": Release(Need(words[0]), words[0]); break;
+            case "press": Press(Need(words[0])); break;
+            case "release": Release(Need(words[0])); break;
             case "drag":
                 {
-                    GameObject go = Need(words[0]);
-                    PointerEventData e = Press(go, words[0]);
                     var to = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                    e.delta = to - e.position;
-                    e.position = to;
+                    PointerInput.Drag(Need(words[0]), to);
                     Input.SimulateTouch(to, TouchPhase.Moved);
-                    foreach (IDragHandler h in go.GetComponents<IDragHandler>()) h.OnDrag(e);
                     break;
                 }
+            case "card": Vuforia.TrackableBehaviour.SetCardInView(words[0] == "on"); break;
             case "type":
                 {
                     string[] nt = rest.Split(new[] { ' ' }, 2);
@@ -126,38 +122,22 @@ public static class Program
         return go;
     }
 
-    static Vector2 ScreenPoint(GameObject go)
+    static void Press(GameObject go)
     {
-        Camera cam = Camera.main;
-        if (go.transform is RectTransform || cam == null) return new Vector2(go.transform.position.x + UnityEngine.Screen.width / 2f, go.transform.position.y + UnityEngine.Screen.height / 2f);
-        return cam.WorldToScreenPoint(go.transform.position);
-    }
-
-    static PointerEventData Press(GameObject go, string name)
-    {
-        PointerEventData e;
-        if (held.TryGetValue(name, out e)) return e;
-        e = new PointerEventData(null) { position = ScreenPoint(go), pressPosition = ScreenPoint(go), pointerPress = go };
-        held[name] = e;
+        PointerEventData e = PointerInput.Press(go);
         Input.SimulateTouch(e.position, TouchPhase.Began);
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
-        return e;
     }
 
-    static PointerEventData Release(GameObject go, string name)
+    static void Release(GameObject go)
     {
-        PointerEventData e = Press(go, name);
-        held.Remove(name);
-        Input.SimulateTouch(e.position, TouchPhase.Ended);
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
-        return e;
+        Input.SimulateTouch(PointerInput.ScreenPoint(go), TouchPhase.Ended);
+        PointerInput.Release(go);
     }
 
     static void Tap(GameObject go)
     {
-        PointerEventData e = Release(go, go.name);
-        if (go.activeInHierarchy)
-            foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+        Press(go);
+        Release(go);
     }
 
     /// <summary>`tap Component.Method [ARG]`: taps the active control that the scene wires to that handler.</summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +26,20 @@ public abstract class GameTest : IDisposable
         PlayerLoop.RunFrame();
         PlayerLoop.RunFrame();
     }
+
+    protected static GameObject Find(string name)
+    {
+        return PlayerLoop.SceneObjects().First(o => o.activeInHierarchy && o.name == name);
+    }
+
+    /// <summary>The player taps the object (pointer down, up, click), then a frame runs.</summary>
+    protected static void Tap(GameObject go)
+    {
+        PointerInput.Tap(go);
+        PlayerLoop.RunFrame();
+    }
+
+    protected static void Tap(string name) { Tap(Find(name)); }
 
     public virtual void Dispose()
     {

@@ -6,20 +6,6 @@ using Xunit;
 
 public class HeroesTests : GameTest
 {
-    static GameObject Find(string name)
-    {
-        return PlayerLoop.SceneObjects().First(o => o.activeInHierarchy && o.name == name);
-    }
-
-    static void Tap(GameObject go)
-    {
-        var e = new PointerEventData(null);
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
-        foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
-        PlayerLoop.RunFrame();
-    }
-
     static string Text(string name) { return Find(name).GetComponent<Text>().text; }
 
     [Fact]
