@@ -233,6 +233,7 @@ namespace UnityEngine
         internal bool done;
         internal float waitUntil;
         internal bool endOfFrame;
+        internal int steppedInFrame;
         internal Coroutine waitFor;
     }
     public sealed partial class WaitForSeconds : YieldInstruction

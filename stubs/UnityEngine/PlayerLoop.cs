@@ -244,6 +244,7 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (co.done || co.endOfFrame != endOfFrame || co.waitUntil > Time.time) continue;
+                if (!endOfFrame && co.steppedInFrame == frameCount) continue;
                 if (co.waitFor != null && !co.waitFor.done) continue;
                 var custom = co.routine.Current as IEnumerator;
                 if (custom is CustomYieldInstruction && ((CustomYieldInstruction)custom).keepWaiting) continue;
@@ -254,7 +255,7 @@ namespace UnityEngine
 
         static void Step(Coroutine co)
         {
-            co.waitUntil = 0; co.endOfFrame = false; co.waitFor = null;
+            co.waitUntil = 0; co.endOfFrame = false; co.waitFor = null; co.steppedInFrame = frameCount;
             bool more;
             try { more = co.routine.MoveNext(); }
             catch (Exception e) { Debug.LogException(e); more = false; }
