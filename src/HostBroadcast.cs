@@ -210,7 +210,7 @@ public class HostBroadcast : MonoBehaviour
     IEnumerator BroadcastThread()
     {
         socketBroadcast = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-        IPEndPoint iep = new IPEndPoint(IPAddress.Broadcast, port);
+        IPEndPoint iep = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("BROADCAST_ADDRESS") ?? IPAddress.Broadcast.ToString()), port);
         socketBroadcast.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
         while (canBroadcastThreadRun)
         {
