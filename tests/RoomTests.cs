@@ -20,7 +20,7 @@ public class RoomTests : GameTest
 
     public RoomTests()
     {
-        Environment.SetEnvironmentVariable("BROADCAST_ADDRESS", "127.0.0.1");
+        Environment.SetEnvironmentVariable("LAN_ADDRESS", "127.0.0.2");
         Activate(dataDir);
     }
 
@@ -95,7 +95,7 @@ public class RoomTests : GameTest
 
     static GameObject Child(string parent, string child) { return Find(parent).transform.Find(child).gameObject; }
     static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
-    static string Alert() { DialogAlert d = Object.FindObjectOfType<DialogAlert>(); return d ? d.content.text : null; }
+    static string Alert() { DialogAlert d = UnityEngine.Object.FindObjectOfType<DialogAlert>(); return d ? d.content.text : null; }
 
     /// <summary>Waits (running frames) until the room list shows the announced room.</summary>
     static void HearRoom(int players, string build = null)
@@ -103,16 +103,16 @@ public class RoomTests : GameTest
         Assert.True(Until(() => { Announce("A的擂台", players, build); PlayerLoop.RunFor(0.1f); return Find("RoomListItem") != null; }));
     }
 
-    static string[] HostRoom = { "tap UILaunch.StartGame", "tap UIMainMenu.OnBtn1V1Cli", "type UserName A", "tap PanelRoomList.CreateHost", "wait 1", "screen" };
+    static readonly string[] ToLobby = { "tap UILaunch.StartGame", "wait 0.1", "tap UILaunch.StartGame", "tap UIMainMenu.OnBtn1V1Cli", "wait 0.1" };
+    static readonly string[] HostRoom = ToLobby.Concat(new[] { "type UserName A", "tap PanelRoomList.CreateHost", "wait 1", "screen" }).ToArray();
 
     /// <summary>Peer A hosts a room; this process joins it from the room list as B.</summary>
     void JoinAsGuest()
     {
-        peer = new Peer(dataDir + "-A", HostRoom);
+        peer = new Peer(dataDir + "-A", "127.0.0.1", HostRoom);
         EnterLobby(GameMode.OneVOne);
         TypeName("B");
-        Assert.True(peer.WaitFor("A的擂台"));
-        HearRoom(1);
+        Assert.True(Until(() => Find("RoomListItem") != null));
         Assert.Equal("风云幻境  <color=#ffff00>(1/2)</color>", TextOf("MapName"));
         Tap("RoomListItem");
         Assert.True(Until(() => NetRoom.instance != null && NetRoom.instance.playerSyncInfos.Count == 2));
@@ -121,6 +121,7 @@ public class RoomTests : GameTest
     [Fact]
     public void Job6_HostCreatesRoomAndBroadcastsIt()
     {
+        Environment.SetEnvironmentVariable("BROADCAST_ADDRESS", "127.0.0.1");
         EnterLobby(GameMode.OneVOne);
         TypeName("甲");
         Tap("BtnCreate");
@@ -174,19 +175,17 @@ public class RoomTests : GameTest
     [Fact]
     public void FullRoomIsRefusedAndThirdPlayerKicked()
     {
-        peer = new Peer(dataDir + "-A", HostRoom);
-        Assert.True(peer.WaitFor("A的擂台"));
-        using (var second = new Peer(dataDir + "-B", "tap UILaunch.StartGame", "tap UIMainMenu.OnBtn1V1Cli", "type UserName B", "wait 3",
-            "tap RoomListItem.Click", "wait 1", "screen"))
+        peer = new Peer(dataDir + "-A", "127.0.0.1", HostRoom);
+        using (var second = new Peer(dataDir + "-B", "127.0.0.3", ToLobby.Concat(new[] { "type UserName B", "wait 3", "tap RoomListItem.Click", "wait 1", "screen" }).ToArray()))
         {
-            Assert.True(second.WaitFor(() => Announce("A的擂台", 1), "RoomName text=\"A的擂台\""));
+            Assert.True(second.WaitFor("RoomName text=\"A的擂台\""));
             EnterLobby(GameMode.OneVOne);
             TypeName("C");
             HearRoom(1);
             Tap("RoomListItem");
             Assert.True(Until(() => Alert() == "房间已满"));
             Assert.Null(NetRoom.instance);
-            Object.FindObjectOfType<DialogAlert>().Close();
+            UnityEngine.Object.FindObjectOfType<DialogAlert>().Close();
             HearRoom(2);
             Assert.Equal("风云幻境  <color=#ffff00>(2/2)</color>", TextOf("MapName"));
             Tap("RoomListItem");
@@ -202,7 +201,7 @@ public class RoomTests : GameTest
         peer.Send("tap HeroListItem.Click", "tap PanelSelectHero.Confirm");
         Assert.True(Until(() => Child("VSListItemEnemy", "Gou").GetComponent<Image>().enabled));
         Tap("HeroListItem");
-        Assert.Equal("HeroNames/LvBu", Find("HeroName").GetComponent<Image>().sprite.name);
+        Assert.Equal("HeroNames/LvBu", Child("PanelSelectHero", "HeroName").GetComponent<Image>().sprite.name);
         Assert.Equal("LvBu(Clone)", Find("HeroRoot").transform.GetChild(0).name);
         var press = new PointerEventData(null);
         foreach (IPointerDownHandler h in Find("Skill1").GetComponents<IPointerDownHandler>()) h.OnPointerDown(press);
@@ -257,7 +256,7 @@ public class RoomTests : GameTest
         Assert.True(Until(() => Find("PanelRoomList") != null && NetRoom.instance == null));
         Assert.True(peer.WaitFor(() => peer.Send("screen"), "WaitingText"));
 
-        HearRoom(1);
+        Assert.True(Until(() => Find("RoomListItem") != null));
         Tap("RoomListItem");
         Assert.True(Until(() => Find("PanelSelectHero") != null));
         peer.Send("quit");
@@ -270,11 +269,11 @@ public class RoomTests : GameTest
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
 
-        public Peer(string dir, params string[] commands)
+        public Peer(string dir, string lanAddress, params string[] commands)
         {
             Activate(dir);
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ARGame.exe");
-            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --data \"" + dir + "\" --set BROADCAST_ADDRESS=127.0.0.1")
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --data \"" + dir + "\" --set LAN_ADDRESS=" + lanAddress + " --set BROADCAST_ADDRESS=127.255.255.255")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
