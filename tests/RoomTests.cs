@@ -219,10 +219,11 @@ public class RoomTests : GameTest
         peer.Send("tap HeroListItem.Click 1", "tap PanelSelectHero.Confirm");
         Tap("HeroListItem");
         Tap("BtnConfirm");
-        Assert.True(Until(() => Scene() == "Loading" && Child("HeroCard", "UserName").GetComponent<Text>().text != ""));
-        Assert.Equal("A", Child("EnemyCard", "UserName").GetComponent<Text>().text);
-        Assert.Equal("HeroCards/LvBu HeroCards/CaoCao", Child("HeroCard", "Photo").GetComponent<Image>().sprite.name + " " +
-            Child("EnemyCard", "Photo").GetComponent<Image>().sprite.name);
+        Assert.True(Until(() => Scene() == "Loading"));
+        Text[] names = { Child("HeroCard", "UserName").GetComponent<Text>(), Child("EnemyCard", "UserName").GetComponent<Text>() };
+        Image[] cards = { Child("HeroCard", "Photo").GetComponent<Image>(), Child("EnemyCard", "Photo").GetComponent<Image>() };
+        PlayerLoop.RunFrame();
+        Assert.Equal("B A HeroCards/LvBu HeroCards/CaoCao", names[0].text + " " + names[1].text + " " + cards[0].sprite.name + " " + cards[1].sprite.name);
         Assert.True(Until(() => Scene() == "Battle1V1"));
     }
 
