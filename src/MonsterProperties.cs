@@ -66,7 +66,7 @@ public class MonsterProperties : ActorProperties
 		interestRadius=towerProps.interestRange;
 		moveSpeed=towerProps.moveSpeed;
 		// level up
-		hpMax+=towerProps.maxHPIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
+		hp=hpMax+=towerProps.maxHPIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
 		outputHurt+=towerProps.attackIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
 	}
 
