@@ -16,7 +16,6 @@ using UnityEngine.UI;
 public static class Program
 {
     static readonly BlockingCollection<string> commands = new BlockingCollection<string>();
-    static readonly Dictionary<string, PointerEventData> held = new Dictionary<string, PointerEventData>();
     static bool inputEnded;
 
     public static int Main(string[] args)
@@ -40,6 +39,8 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         UnityEngine.SceneManagement.SceneManager.LoadScene("Launch");
+        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrame();
         var clock = Stopwatch.StartNew();
         long frame = 0;
         float waitUntil = 0;
@@ -48,7 +49,8 @@ public static class Program
             string command;
             if (Time.time >= waitUntil && commands.TryTake(out command))
             {
-                try { waitUntil = Run(command.Trim()); }
+                // A command acts at the next frame; the next one waits until a scene it loads has started.
+                try { waitUntil = Math.Max(Run(command.Trim()), Time.time + 2.5f / 60f); }
                 catch (Exception e) { Console.WriteLine("! " + command + ": " + e.Message); }
             }
             else if (inputEnded && commands.Count == 0 && Time.time >= waitUntil) break;
@@ -76,19 +78,16 @@ public static class Program
                 if (words[0].Contains(".") && Find(words[0]) == null) TapHandler(words[0], words.Length > 1 ? words[1] : null);
                 else Tap(Need(words[0]));
                 break;
-            case "press": Press(Need(words[0]), words[0]); break;
-            case "release": Release(Need(words[0]), words[0]); break;
+            case "press": Press(Need(words[0])); break;
+            case "release": Release(Need(words[0])); break;
             case "drag":
                 {
-                    GameObject go = Need(words[0]);
-                    PointerEventData e = Press(go, words[0]);
                     var to = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                    e.delta = to - e.position;
-                    e.position = to;
+                    PointerInput.Drag(Need(words[0]), to);
                     Input.SimulateTouch(to, TouchPhase.Moved);
-                    foreach (IDragHandler h in go.GetComponents<IDragHandler>()) h.OnDrag(e);
                     break;
                 }
+            case "card": Vuforia.TrackableBehaviour.SetCardInView(words[0] == "on"); break;
             case "type":
                 {
                     string[] nt = rest.Split(new[] { ' ' }, 2);
@@ -123,38 +122,22 @@ public static class Program
         return go;
     }
 
-    static Vector2 ScreenPoint(GameObject go)
+    static void Press(GameObject go)
     {
-        Camera cam = Camera.main;
-        if (go.transform is RectTransform || cam == null) return new Vector2(go.transform.position.x + UnityEngine.Screen.width / 2f, go.transform.position.y + UnityEngine.Screen.height / 2f);
-        return cam.WorldToScreenPoint(go.transform.position);
-    }
-
-    static PointerEventData Press(GameObject go, string name)
-    {
-        PointerEventData e;
-        if (held.TryGetValue(name, out e)) return e;
-        e = new PointerEventData(null) { position = ScreenPoint(go), pressPosition = ScreenPoint(go), pointerPress = go };
-        held[name] = e;
+        PointerEventData e = PointerInput.Press(go);
         Input.SimulateTouch(e.position, TouchPhase.Began);
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
-        return e;
     }
 
-    static PointerEventData Release(GameObject go, string name)
+    static void Release(GameObject go)
     {
-        PointerEventData e = Press(go, name);
-        held.Remove(name);
-        Input.SimulateTouch(e.position, TouchPhase.Ended);
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
-        return e;
+        Input.SimulateTouch(PointerInput.ScreenPoint(go), TouchPhase.Ended);
+        PointerInput.Release(go);
     }
 
     static void Tap(GameObject go)
     {
-        PointerEventData e = Release(go, go.name);
-        if (go.activeInHierarchy)
-            foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+        Press(go);
+        Release(go);
     }
 
     /// <summary>`tap Component.Method [ARG]`: taps the active control that the scene wires to that handler.</summary>
@@ -172,7 +155,7 @@ public static class Program
                     if (ev == null) continue;
                     for (int i = 0; i < ev.GetPersistentEventCount(); i++)
                     {
-                        Object target = ev.GetPersistentTarget(i);
+                        UnityEngine.Object target = ev.GetPersistentTarget(i);
                         if (target != null && target.GetType().Name == type && ev.GetPersistentMethodName(i) == method) wired.Add(go);
                     }
                 }
@@ -227,7 +210,7 @@ public static class Program
             {
                 var img = (Image)c;
                 sb.Append(" image=" + (img.sprite != null ? img.sprite.name : "none"));
-                if (img.material != null && img.material.name != "Default-Material") sb.Append(" material=" + img.material.name);
+                if (img.material != null && img.material != Graphic.defaultGraphicMaterial) sb.Append(" material=" + img.material.name);
                 if (img.color != Color.white) sb.Append(" color=" + img.color);
                 if (img.fillAmount < 1) sb.Append(" fill=" + img.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
             }
