@@ -99,7 +99,6 @@ public class BattleTests : GameTest
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        NetRoom.instance = null;
         BUNetManager.Instance.port = port;
         BUNetManager.Instance.CreateLanHost("甲的擂台", "1", 2, () => EnterRoom("甲", 0, hostHero), null, null);
         peer.Join(port, guestHero);

@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("LAN_ADDRESS", "127.0.0.1");
         Environment.SetEnvironmentVariable("BROADCAST_ADDRESS", "127.255.255.255");
         PlayerLoop.Reset();
+        SoltaRen.NetRoom.instance = null;
     }
 
     protected static void LoadScene(string name)

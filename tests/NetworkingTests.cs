@@ -136,7 +136,7 @@ public class NetworkingTests : GameTest
     {
         Host(2);
         peer.Join(port);
-        RunUntil(() => NetworkServer.connections.Count > 1 && NetworkServer.connections[1] != null);
+        RunUntil(() => NetRoom.instance != null && NetRoom.instance.playerSyncInfos.Count == 2);
         BUNetManager.Instance.SetClientSceneReady();
         peer.Ready();
         RunUntil(() => NetworkServer.connections[1].isReady);
