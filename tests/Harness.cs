@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("BROADCAST_ADDRESS", "127.255.255.255");
         PlayerLoop.Reset();
         SoltaRen.NetRoom.instance = null;
+        SoltaRen.Account.instance.Reload();
     }
 
     protected static void LoadScene(string name)

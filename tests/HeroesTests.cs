@@ -6,13 +6,19 @@ using Xunit;
 
 public class HeroesTests : GameTest
 {
+    static void OpenGallery()
+    {
+        LoadScene("Heroes");
+        GameObject back = PlayerLoop.SceneObjects().FirstOrDefault(o => o.activeInHierarchy && o.name == "BtnBackToList");
+        if (back != null) Tap(back); // the gallery resumed the last hero shown
+    }
+
     static string Text(string name) { return Find(name).GetComponent<Text>().text; }
 
     [Fact]
     public void GalleryShowsFiveGreyCardsLeftToRightAndACardOpensItsHero()
     {
-        SoltaRen.Account.instance.Reload();
-        LoadScene("Heroes");
+        OpenGallery();
         HeroBigCard[] cards = Object.FindObjectsOfType<HeroBigCard>();
         Assert.Equal(5, cards.Length);
         var ids = SoltaRen.HeroInfoStore.instance.allHeroes.Select(h => "HeroCards/" + h.heroID).ToArray();
@@ -28,7 +34,7 @@ public class HeroesTests : GameTest
     [Fact]
     public void DetailsShowConfigStatsStepWithinBoundsAndShowSkillInfoWhilePressed()
     {
-        LoadScene("Heroes");
+        OpenGallery();
         Tap(Object.FindObjectsOfType<HeroBigCard>().First(c => c.heroIndex == 3).gameObject);
         // CaoCao's config
         Assert.Equal(new[] { "3200", "10.0", "120", "3", "1", "320", "900", "7.0", "150", "110", "110" },

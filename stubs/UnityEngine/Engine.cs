@@ -77,6 +77,8 @@ namespace UnityEngine
         /// <summary>Stand-in only: sets an input axis.</summary>
         public static void SimulateAxis(string axisName, float value) { axes[axisName] = value; }
 
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touches.Clear(); axes.Clear(); }
+
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();

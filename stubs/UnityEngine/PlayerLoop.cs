@@ -69,6 +69,7 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();
             pendingScene = null;
             quitRequested = false;
+            Input.Reset();
             Resources.ClearCache();
         }
 
