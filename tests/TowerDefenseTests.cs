@@ -21,6 +21,8 @@ public class TowerDefenseTests : GameTest
     public override void Dispose()
     {
         BUNetManager.Instance.Disconnect();
+        TrackableBehaviour.SetCardInView(false);
+        GlobalVars.SetGameMode(GameMode.OneVOne);
         base.Dispose();
     }
 
