@@ -46,8 +46,11 @@ public class TowerDefenseTests : GameTest
         return UnityEngine.Object.FindObjectsOfType<Monster>();
     }
 
+    // A tap anywhere on the screen (a button another test left held is let go first).
     static void Tap()
     {
+        Input.SimulateKey(KeyCode.Mouse0, false);
+        PlayerLoop.RunFrame();
         Input.SimulateKey(KeyCode.Mouse0, true);
         PlayerLoop.RunFrame();
         Input.SimulateKey(KeyCode.Mouse0, false);
