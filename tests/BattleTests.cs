@@ -90,7 +90,7 @@ public class BattleTests : GameTest
         }
     }
 
-    /// <summary>Host (blue) and guest (red) in Battle1V1, both cards in view, past 3-2-1-fight.</summary>
+    /// <summary>Host (blue) and guest (red) in Battle1V1, both cards in view as the scene loads, past 3-2-1-fight.</summary>
     void StartBattle(string hostHero, string guestHero)
     {
         domain = AppDomain.CreateDomain("guest", null, AppDomain.CurrentDomain.SetupInformation);
@@ -103,13 +103,12 @@ public class BattleTests : GameTest
         BUNetManager.Instance.CreateLanHost("甲的擂台", "1", 2, () => EnterRoom("甲", 0, hostHero), null, null);
         peer.Join(port, guestHero);
         Frames(3000, () => NetRoom.instance != null && NetRoom.instance.playerSyncInfos.Count == 2);
-        Do("battle");
-        peer.Do("battle");
-        Frames(3000, () => Player.MyHero != null && peer.Do("").Contains("hp=") && !peer.Do("").Contains("hp=-1")
-            && UnityEngine.Object.FindObjectsOfType<Player>().Count(p => p.playerProperties.extraData.maxHP > 0) == 2);
         Do("card");
         peer.Do("card");
-        Frames(3000, () => UIBattle.instance.heroCtrlUI.gameObject.activeSelf);
+        Do("battle");
+        peer.Do("battle");
+        Frames(3000, () => UIBattle.instance != null && UIBattle.instance.heroCtrlUI.gameObject.activeSelf && peer.Do("").Contains("hp=") && !peer.Do("").Contains("hp=-1")
+            && UnityEngine.Object.FindObjectsOfType<Player>().Count(p => p.playerProperties.extraData.maxHP > 0) == 2);
         Frames(1);
     }
 

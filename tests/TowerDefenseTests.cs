@@ -57,12 +57,13 @@ public class TowerDefenseTests : GameTest
         PlayerLoop.RunFrame();
     }
 
-    // Main menu, the mode's lobby with one activated hero, the hero picked and confirmed; with the card, the battle starts.
+    // Main menu, the mode's lobby with one activated hero, the hero picked and confirmed; with the card in view
+    // from before Confirm (or left in view from the last game), the battle starts once the AR camera is up.
     static string EnterBattle(GameMode mode, bool card = true)
     {
         Account.instance.SaveActivationWithContent("LvBu", "{\"heroID\":\"LvBu\"}");
         Account.instance.Reload();
-        TrackableBehaviour.SetCardInView(false);
+        TrackableBehaviour.SetCardInView(card);
         LoadScene("MainMenu");
         if (mode == GameMode.VR) UnityEngine.Object.FindObjectOfType<UIMainMenu>().OnBtnVR();
         else UnityEngine.Object.FindObjectOfType<UIMainMenu>().OnBtnTowerDefense();
@@ -71,11 +72,8 @@ public class TowerDefenseTests : GameTest
         Find("HeroListItem").GetComponent<HeroListItem>().Click();
         UnityEngine.Object.FindObjectOfType<PanelSelectHero>().Confirm();
         RunUntil(() => Player.MyHero != null, 5);
-        if (card)
-        {
-            TrackableBehaviour.SetCardInView(true);
-            RunUntil(() => Monsters().Length > 0, 1);
-        }
+        if (card) RunUntil(() => Monsters().Length > 0, 3);
+        Assert.Equal(card, Monsters().Length > 0);
         return room;
     }
 
@@ -131,6 +129,10 @@ public class TowerDefenseTests : GameTest
         UnityEngine.Object.FindObjectOfType<SettlementTowerDefensePanel>().OnButtonBackPressed();
         RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMainMenu>() != null, 1);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIMainMenu>());
+
+        EnterBattle(GameMode.TowerDefense);
+        Assert.Null(Find("TipsPanel"));
+        Assert.True(UIBattle.instance.heroCtrlUI.gameObject.activeSelf);
     }
 
     [Fact]
@@ -140,7 +142,7 @@ public class TowerDefenseTests : GameTest
         float firstGroupAt = Time.time;
         PlayerLoop.RunFor(3.5f);
         Assert.Equal(new[] { 4, 0 }, new[] { Monsters().Count(m => m.monsterType == 1), Monsters().Count(m => m.monsterType == 2) });
-        Assert.All(Monsters(), m => Assert.Equal(600f, m.monsterProperties.HP));
+        Assert.All(Monsters(), m => Assert.Equal(600f, m.monsterProperties.HPMax));
 
         RunUntil(() => MonsterSpawnManager.instance.currGroupNum == 2, 10);
         Assert.Equal(10f, Time.time - firstGroupAt, 1);

@@ -1,6 +1,8 @@
-// Stand-in for the AR SDK's camera behaviour (VuforiaAbstractBehaviour) and its platform players: with no
-// AR engine to bring up, it counts as started at its Start and calls the started callbacks then (a
-// callback registered later is called at once); each frame it lets the scene's trackables see the card.
+// Stand-in for the AR SDK's camera behaviour (VuforiaAbstractBehaviour) and its platform players. It models
+// a device's start: the camera and tracker come up a moment (kCameraStartTime) after the scene has loaded,
+// well after the scene's objects and the local hero have spawned; then the started callbacks are called (a
+// callback registered later is called at once), and from then on each camera frame lets the scene's
+// trackables see the card.
 using System;
 
 namespace Vuforia
@@ -29,7 +31,11 @@ namespace Vuforia
 
         protected virtual void Awake() { }
 
-        void Start()
+        const float kCameraStartTime = 1f;
+
+        void Start() { Invoke("CameraStarted", kCameraStartTime); }
+
+        void CameraStarted()
         {
             mHasStarted = true;
             if (mStartedCallbacks != null) mStartedCallbacks();
