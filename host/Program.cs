@@ -162,19 +162,8 @@ public static class Program
             }
         int index;
         bool byIndex = int.TryParse(arg, out index);
-        if (wired.Count > 0)
-        {
-            Tap(wired[byIndex && index < wired.Count ? index : 0]);
-            return;
-        }
-        // No control wired in the layout: the handler is called on the active component, as its control would.
-        var targets = PlayerLoop.SceneObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Component>()).Where(c => c.GetType().Name == type).ToList();
-        if (targets.Count == 0) throw new Exception("no active " + type);
-        MethodInfo m = targets[0].GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (m == null) throw new Exception(type + " has no " + method);
-        ParameterInfo[] ps = m.GetParameters();
-        if (ps.Length == 0) m.Invoke(targets[byIndex && index < targets.Count ? index : 0], null);
-        else m.Invoke(targets[0], new[] { Convert.ChangeType(arg, ps[0].ParameterType, CultureInfo.InvariantCulture) });
+        if (wired.Count == 0) throw new Exception("no active control wired to " + handler);
+        Tap(wired[byIndex && index < wired.Count ? index : 0]);
     }
 
     static bool ButtonEventWires(ButtonEvent button, string type, string method)
