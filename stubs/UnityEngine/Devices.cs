@@ -12,7 +12,6 @@ namespace UnityEngine
         [SerializeField] internal bool m_Enabled = true;
         public bool isTrigger;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         internal bool Live { get { return m_Enabled && !destroyed && gameObject.activeInHierarchy; } }
         // The collider as a segment (a, b) with a radius, in world space.
         internal abstract void Shape(out Vector3 a, out Vector3 b, out float radius);
@@ -57,21 +56,15 @@ namespace UnityEngine
         }
     }
 
-    public partial class Collision { public Collider collider; public GameObject gameObject { get { return collider.gameObject; } } }
-
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public partial class Collision { }
 
     public partial class Rigidbody : Component
     {
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool useGravity = true;
-        public bool isKinematic;
         public float mass = 1;
-        public float drag;
         public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void AddForce(Vector3 force) { velocity += force / mass; }
-        public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? force : force / mass; }
     }
 
     public static partial class Physics
@@ -184,13 +177,9 @@ namespace UnityEngine
             lastTime = Time.time;
         }
         public void Play(string stateName) { Play(stateName, -1, 0); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
         public void Play(string stateName, int layer, float normalizedTime) { Advance(); state = stateName; stateTime = normalizedTime * clipLength; }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName); }
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
-        public void SetTrigger(string name) { bools[name] = true; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Advance();
@@ -208,9 +197,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public float pitch = 1f;
         bool playing, paused;
         float startedAt;
         public bool isPlaying { get { return playing && !paused && (loop || clip == null || Time.time - startedAt < clip.length); } }
@@ -219,12 +206,7 @@ namespace UnityEngine
         public void Pause() { paused = true; }
         public void UnPause() { paused = false; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
-
-    public partial class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
     public partial class ParticleSystem : Component
     {
@@ -235,22 +217,17 @@ namespace UnityEngine
         bool playing;
         float startedAt;
         public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
-        public bool isStopped { get { return !isPlaying; } }
         public void Play() { Play(true); }
         public void Play(bool withChildren) { playing = true; startedAt = Time.time; }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { playing = false; }
-        public void Pause() { playing = false; }
-        public void Clear() { }
-        public void Simulate(float t) { }
     }
 
-    public partial class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public partial class Shader : Object { }
     public partial class Texture : Object { public int width = 1, height = 1; }
     public partial class Texture2D : Texture
     {
         public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public partial class Material : Object
@@ -258,17 +235,14 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
         public Shader shader;
-        public Texture mainTexture;
         public Material() { }
         public Material(Material source) { name = source.name; shader = source.shader; foreach (var p in source.colors) colors[p.Key] = p.Value; }
-        public Material(Shader shader) { this.shader = shader; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : Color.white; }
         public void SetColor(string name, Color value) { colors[name] = value; }
         public void SetTextureOffset(string name, Vector2 offset) { offsets[name] = offset; }
         public Vector2 GetTextureOffset(string name) { Vector2 v; return offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public bool HasProperty(string name) { return true; }
     }
 
     public partial class Renderer : Component
@@ -277,7 +251,6 @@ namespace UnityEngine
         public Material sharedMaterial;
         Material instance;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         /// <summary>Like the engine: the first use makes this renderer its own copy of the shared material.</summary>
         public Material material
         {
@@ -288,7 +261,6 @@ namespace UnityEngine
             }
             set { instance = value; sharedMaterial = value; }
         }
-        public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
     }
     public partial class MeshRenderer : Renderer { }
     public partial class SkinnedMeshRenderer : Renderer { }
@@ -296,40 +268,15 @@ namespace UnityEngine
 
     public partial class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect = new Rect(0, 0, 100, 100);
-    }
-
-    public partial struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) { return origin + direction * d; }
     }
 
     public partial class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
-        public float depth;
-        public int cullingMask = -1;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
-
-        public static Camera main
-        {
-            get
-            {
-                Camera[] all = FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-                return all.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? all.FirstOrDefault();
-            }
-        }
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
         /// <summary>Plain perspective projection: (0,0) bottom left, (1,1) top right, z = depth in front of the camera.</summary>
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -341,24 +288,5 @@ namespace UnityEngine
             float z = Mathf.Abs(local.z) < 1e-6f ? 1e-6f : local.z;
             return new Vector3(0.5f + local.x / (z * t * aspect) * 0.5f, 0.5f + local.y / (z * t) * 0.5f, local.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 v = WorldToViewportPoint(p);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            Vector3 local = new Vector3((v.x - 0.5f) * 2 * v.z * t * aspect, (v.y - 0.5f) * 2 * v.z * t, v.z);
-            return transform.position + transform.rotation * local;
-        }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z)); }
-        public Ray ScreenPointToRay(Vector3 s)
-        {
-            Vector3 far = ScreenToWorldPoint(new Vector3(s.x, s.y, 1));
-            return new Ray(transform.position, far - transform.position);
-        }
     }
-
-    public partial class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
 }
