@@ -49,27 +49,23 @@ namespace UnityEngine.Networking
         public uint Value { get { return value; } }
         public bool IsEmpty() { return value == 0; }
 
-        public static readonly NetworkInstanceId Invalid = new NetworkInstanceId(uint.MaxValue);
-
         public override bool Equals(object obj) { return obj is NetworkInstanceId && ((NetworkInstanceId)obj).value == value; }
         public override int GetHashCode() { return (int)value; }
         public override string ToString() { return value.ToString(); }
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) { return a.value == b.value; }
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) { return a.value != b.value; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SyncVarAttribute : Attribute { public string hook; }
     [AttributeUsage(AttributeTargets.Method)]
-    public class CommandAttribute : Attribute { public int channel; }
+    public class CommandAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)]
-    public class ClientRpcAttribute : Attribute { public int channel; }
+    public class ClientRpcAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)]
     public class ServerAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)]
     public class ClientAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Event)]
-    public class SyncEventAttribute : Attribute { public int channel; }
+    public class SyncEventAttribute : Attribute { }
 }
 
 namespace UnityEngine.Networking.NetworkSystem

@@ -41,14 +41,11 @@ namespace UnityEngine.Networking
         }
 
         public bool isServer { get { return identity.isServer && NetworkServer.active; } }
-        public bool isClient { get { return identity.isClient; } }
         public bool isLocalPlayer { get { return identity.isLocalPlayer; } }
         public bool hasAuthority { get { return identity.hasAuthority; } }
         public bool localPlayerAuthority { get { return identity.localPlayerAuthority; } }
         public NetworkInstanceId netId { get { return identity.netId; } }
-        public short playerControllerId { get { return identity.playerControllerId; } }
         public NetworkConnection connectionToServer { get { return identity.connectionToServer; } }
-        public NetworkConnection connectionToClient { get { return identity.connectionToClient; } }
 
         [field: NonSerialized] public uint syncVarDirtyBits { get; internal set; }
         [field: NonSerialized] protected bool syncVarHookGuard { get; set; }

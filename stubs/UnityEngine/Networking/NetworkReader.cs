@@ -15,18 +15,12 @@ namespace UnityEngine.Networking
             r = new BinaryReader(new MemoryStream(buffer, offset, buffer.Length - offset));
         }
 
-        public uint Position { get { return (uint)r.BaseStream.Position; } }
-        public int Length { get { return (int)r.BaseStream.Length; } }
 
         public byte ReadByte() { return r.ReadByte(); }
         public bool ReadBoolean() { return r.ReadBoolean(); }
-        public short ReadInt16() { return r.ReadInt16(); }
         public ushort ReadUInt16() { return r.ReadUInt16(); }
         public int ReadInt32() { return r.ReadInt32(); }
-        public uint ReadUInt32() { return r.ReadUInt32(); }
-        public long ReadInt64() { return r.ReadInt64(); }
         public float ReadSingle() { return r.ReadSingle(); }
-        public double ReadDouble() { return r.ReadDouble(); }
 
         public string ReadString()
         {

@@ -26,7 +26,6 @@ namespace UnityEngine.Networking
         public static bool active { get; private set; }
         public static bool localClientActive { get; private set; }
         public static ReadOnlyCollection<NetworkConnection> connections { get { return s_ConnectionsView; } }
-        public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
 
         // Listens on loopback and on this host's LAN address (the one the room broadcast announces).
         public static bool Listen(int serverPort)
@@ -85,16 +84,6 @@ namespace UnityEngine.Networking
             }
             Debug.LogError("SendToClient: no connection " + connectionId);
             return false;
-        }
-
-        public static bool SendToAll(short msgType, MessageBase msg)
-        {
-            bool ok = true;
-            foreach (NetworkConnection conn in s_Connections.ToArray())
-            {
-                if (conn != null) ok &= conn.Send(msgType, msg);
-            }
-            return ok;
         }
 
         public static void Spawn(GameObject obj)

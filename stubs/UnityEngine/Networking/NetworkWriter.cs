@@ -13,18 +13,13 @@ namespace UnityEngine.Networking
 
         public NetworkWriter() { w = new BinaryWriter(stream); }
 
-        public short Position { get { return (short)stream.Position; } }
         public byte[] ToArray() { w.Flush(); return stream.ToArray(); }
 
         public void Write(byte value) { w.Write(value); }
         public void Write(bool value) { w.Write(value); }
-        public void Write(short value) { w.Write(value); }
         public void Write(ushort value) { w.Write(value); }
         public void Write(int value) { w.Write(value); }
-        public void Write(uint value) { w.Write(value); }
-        public void Write(long value) { w.Write(value); }
         public void Write(float value) { w.Write(value); }
-        public void Write(double value) { w.Write(value); }
 
         public void Write(string value)
         {
@@ -35,8 +30,6 @@ namespace UnityEngine.Networking
 
         public void Write(Vector3 value) { w.Write(value.x); w.Write(value.y); w.Write(value.z); }
         public void Write(Quaternion value) { w.Write(value.x); w.Write(value.y); w.Write(value.z); w.Write(value.w); }
-        public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
-        public void Write(MessageBase msg) { msg.Serialize(this); }
 
         public void WritePackedUInt32(uint value)
         {
