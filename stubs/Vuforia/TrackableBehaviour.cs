@@ -23,7 +23,6 @@ namespace Vuforia
         readonly List<ITrackableEventHandler> mHandlers = new List<ITrackableEventHandler>();
 
         public string TrackableName { get { return mTrackableName; } }
-        public Status CurrentStatus { get { return mStatus; } }
 
         // The card enters (true) or leaves (false) the camera view.
         public static void SetCardInView(bool inView)
@@ -54,11 +53,6 @@ namespace Vuforia
         {
             mHandlers.Add(trackableEventHandler);
             trackableEventHandler.OnTrackableStateChanged(mStatus, mStatus);
-        }
-
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler trackableEventHandler)
-        {
-            return mHandlers.Remove(trackableEventHandler);
         }
     }
 }
