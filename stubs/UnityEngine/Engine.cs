@@ -40,7 +40,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly List<Touch> touches = new List<Touch>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -48,7 +47,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get; private set; }
-        public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0; }
+        public static float GetAxis(string axisName) { return 0; }   // the typed input feeds no axes
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
 
@@ -69,7 +68,7 @@ namespace UnityEngine
             if (phase == TouchPhase.Ended) SimulateKey(KeyCode.Mouse0, false);
         }
 
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touches.Clear(); axes.Clear(); }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touches.Clear(); }
 
         internal static void EndFrame()
         {
@@ -172,7 +171,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 }

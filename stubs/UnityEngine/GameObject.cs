@@ -73,8 +73,7 @@ namespace UnityEngine
             }
             for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
                 foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), false))
-                    foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && GetComponent(req) == null) AddComponentRaw(req);
+                    if (GetComponent(rc.m_Type0) == null) AddComponentRaw(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
