@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class BuffEffectNorAtkExtraPHurt : DeOrBuffEffect
 {
-    GameObject hurtEffPrefabDefault;
+    GameObject hurtEffPrefabDefault, hurtEffPrefabDefault2, hurtEffPrefabDefault3;
 
     internal BuffEffectNorAtkExtraPHurt(bool usePercent, float value)
         : base("Effects/BuffAndDebuff/BuffTaiShiCiGong", true, usePercent, value)
@@ -20,6 +20,8 @@ public class BuffEffectNorAtkExtraPHurt : DeOrBuffEffect
         if (!hurtEffPrefabDefault)
         {
             hurtEffPrefabDefault = toPlayer.actorCombat.attack1.hurtEffPrefab;
+            hurtEffPrefabDefault2 = toPlayer.actorCombat.attack2.hurtEffPrefab;
+            hurtEffPrefabDefault3 = toPlayer.actorCombat.attack3.hurtEffPrefab;
         }
         var newPrefab = Resources.Load<GameObject>("Effects/BuffAndDebuff/TaiShiCi_Jian_Atk_2");
         toPlayer.actorCombat.attack1.hurtEffPrefab = toPlayer.actorCombat.attack2.hurtEffPrefab = toPlayer.actorCombat.attack3.hurtEffPrefab = newPrefab;
@@ -30,6 +32,8 @@ public class BuffEffectNorAtkExtraPHurt : DeOrBuffEffect
         base.OnRemove();
 
         //修改回原样
-        toPlayer.actorCombat.attack1.hurtEffPrefab = toPlayer.actorCombat.attack2.hurtEffPrefab = toPlayer.actorCombat.attack3.hurtEffPrefab = hurtEffPrefabDefault;
+        toPlayer.actorCombat.attack1.hurtEffPrefab = hurtEffPrefabDefault;
+        toPlayer.actorCombat.attack2.hurtEffPrefab = hurtEffPrefabDefault2;
+        toPlayer.actorCombat.attack3.hurtEffPrefab = hurtEffPrefabDefault3;
     }
 }

@@ -37,9 +37,9 @@ public class EffectFlyFan : EffectFly
 		for (int i = 0; i < branchCount; i++)
 		{
 			// Example: aiming straight along +z gives mainAngle 0, shifted by half the fan to -30
-			// degrees; with 10-degree steps the six branches head at -30, -20, -10, 0, 10 and 20
+			// degrees; with 12-degree steps the six branches head at -30, -18, -6, 6, 18 and 30
 			// degrees.
-			float angleInter = fanAngle / branchCount;
+			float angleInter = fanAngle / (branchCount - 1);
 			float currAngleRadin = mainAngle + i * angleInter * Mathf.PI / 180;
 
 			// Branch aim points lie at distance dis around the shooter's position, at the aim
@@ -109,7 +109,7 @@ public class EffectFlyFan : EffectFly
 	
 	protected override void OnTriggerEnter(Collider other)
 	{
-		if (createHitOnTrigger)
+		if (createHitOnTrigger && canFly)
 		{
 			Actor target = other.GetComponent<Actor>();
 			// Skips actors already tagged by this volley, so each target is hit by at most one

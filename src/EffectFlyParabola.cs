@@ -46,6 +46,7 @@ public class EffectFlyParabola : EffectFly
 			if (target &&  target.GetTeam() != shooter.GetTeam())
 			{
 				CreateHitEffects(target);
+				createHitOnTrigger = false;
 
 				FinishTrails();
 			}

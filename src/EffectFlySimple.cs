@@ -63,7 +63,7 @@ public class EffectFlySimple : EffectFly
 	
 	protected override void OnTriggerEnter(Collider other)
 	{
-		if (createHitOnTrigger)
+		if (createHitOnTrigger && canFly)
 		{
 			Actor target = other.GetComponent<Actor>();
 			if (target &&  target.GetTeam() != shooter.GetTeam())

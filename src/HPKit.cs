@@ -87,7 +87,6 @@ public partial class HPKit : NetworkBehaviour
 
     void Show(bool b, Vector3 pos)
     {
-        isShowing = b;
         sphereCollider.enabled = b;
         if (b)
         {
@@ -96,8 +95,9 @@ public partial class HPKit : NetworkBehaviour
         }          
         else
         {
-            if (sound)
+            if (sound && isShowing)
                 SoundPlayer.PlayClipAtPoint(sound, transform.position);
         }
+        isShowing = b;
     }
 }

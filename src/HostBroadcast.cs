@@ -109,6 +109,7 @@ public class HostBroadcast : MonoBehaviour
     void Update()
     {
         if (canListen)
+        lock (hostList)
         {
             for (int i = 0; i < hostList.Count; i++)
             {
@@ -131,6 +132,7 @@ public class HostBroadcast : MonoBehaviour
     public void RequestHostListCallback()
     {
         if (OnHostListUpdate != null)
+        lock (hostList)
         {
             OnHostListUpdate(Instance.hostList.ToArray());
         }
@@ -147,6 +149,8 @@ public class HostBroadcast : MonoBehaviour
 
         canBroadcastThreadRun = true;
         StopCoroutine("BroadcastThread");
+        if (socketBroadcast != null)
+            socketBroadcast.Close();
         StartCoroutine("BroadcastThread");
     }
 
@@ -271,6 +275,7 @@ public class HostBroadcast : MonoBehaviour
                     {
                         Debug.Log("Receive: " + Encoding.Unicode.GetString(buffer, 0, getLeng));
                     }
+                    lock (hostList)
                     for (int i = 0; i < getLeng; i++)
                     {
                         string hostStr = Encoding.Unicode.GetString(buffer, i, getLeng);

@@ -109,7 +109,8 @@ public class PanelHeroDetails : MonoBehaviour {
         } else if (index == 1) {
             // second card of many
             prevHeroButton.SetActive(true);
-        } else if (index == allCount - 1) {
+        }
+        if (index == allCount - 1) {
             // last card of many
             nextHeroButton.SetActive(false);
         } else if (index == allCount - 2) {

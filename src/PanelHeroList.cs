@@ -71,7 +71,7 @@ public class PanelHeroList : MonoBehaviour {
     private float CalculateLeftMostPosXForCardCount(int count) {
         if (count % 2 == 0) {
             int half = count / 2;
-            float length = (kCardWidth + kCardPadding) * (half - 1) + kCardWidth / 2.0f;
+            float length = (kCardWidth + kCardPadding) * (half - 1) + (kCardWidth + kCardPadding) / 2.0f;
             return  -length;
         } else {
             int half = (count - 1) / 2;

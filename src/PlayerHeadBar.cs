@@ -83,6 +83,7 @@ public class PlayerHeadBar : MonoBehaviour
 
     internal void SetHP(float hp, bool shadow)
     {
+        this.hp = hp;
         if (hpMax > 0)
         {
             hpSlider.SetValue(hp / hpMax);
@@ -129,6 +130,7 @@ public class PlayerHeadBar : MonoBehaviour
             }
             //计算要创建的个数，约hpmax/1000
             int num = Mathf.FloorToInt(hpMax / cell);
+            line.SetActive(num > 0);
             lines = new GameObject[num];
             for (int i = 0; i < num; i++)
             {
@@ -152,6 +154,7 @@ public class PlayerHeadBar : MonoBehaviour
 
     internal void SetMP(float mp)
     {
+        this.mp = mp;
         if (mpSlider)
         {
             if (mpMax > 0)

@@ -34,6 +34,11 @@ public partial class PlayerProperties : ActorProperties
     {
         get
         {
+            if (properties == null)
+            {
+                return 0;
+            }
+
             float defence = properties.armor;
             for (int i = 0; i < actor.buffs.Count; i++)
             {
@@ -64,6 +69,11 @@ public partial class PlayerProperties : ActorProperties
     {
         get
         {
+            if (properties == null)
+            {
+                return 0;
+            }
+
             float defence = properties.magicResistance;
             for (int i = 0; i < actor.buffs.Count; i++)
             {
@@ -326,7 +336,7 @@ public partial class PlayerProperties : ActorProperties
             case StateController.StateEnum.Attack:
                 if (properties == null)
                 {
-                    hurt = 0;
+                    return 0;
                 }
                 else
                 {
@@ -501,7 +511,7 @@ public partial class PlayerProperties : ActorProperties
     {
         if (isLocalPlayer)
         {
-            hp = hp + properties.maxHP * percentValue * 0.01f;
+            hp = Mathf.Min(hp + properties.maxHP * percentValue * 0.01f, properties.maxHP);
             CallCmdSetHP(hp);
         }
     }
@@ -510,7 +520,7 @@ public partial class PlayerProperties : ActorProperties
     {
         if (isLocalPlayer)
         {
-            mp = mp + properties.maxMP * percentValue * 0.01f;
+            mp = Mathf.Min(mp + properties.maxMP * percentValue * 0.01f, properties.maxMP);
             CallCmdSetMP(mp);
         }
     }

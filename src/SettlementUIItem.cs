@@ -20,7 +20,7 @@ public class SettlementUIItem : MonoBehaviour
         userName.text = data.name;
         totalOutput.text = "总输出:      " + Mathf.CeilToInt(data.totalOutput);
         getHurt.text = "承受伤害:  " + Mathf.CeilToInt(data.totalGetHurt);
-        outputSlider.value = data.totalOutput / allPlayerOutput;
-        getHurtSlider.value = data.totalGetHurt / allPlayerGetHurt;
+        outputSlider.value = allPlayerOutput > 0 ? data.totalOutput / allPlayerOutput : 0;
+        getHurtSlider.value = allPlayerGetHurt > 0 ? data.totalGetHurt / allPlayerGetHurt : 0;
     }
 }

@@ -3,6 +3,7 @@ using UnityEngine;
 public class SoundEffectPlayer {
 
 	static AudioSource fxPlayer = null;
+	static float volume = 1f;
 
 	internal static void PlaySoundEffect (AudioClip clip) {
 		if (fxPlayer == null) {
@@ -10,12 +11,14 @@ public class SoundEffectPlayer {
 			MonoBehaviour.DontDestroyOnLoad (soundEffectPlayer);
 			fxPlayer = soundEffectPlayer.AddComponent<AudioSource> ();
 			fxPlayer.playOnAwake = false;
+			fxPlayer.volume = volume;
 		}
 
 		fxPlayer.PlayOneShot (clip);
 	}
 
 	internal static void SetVolume(float vol) {
+		volume = vol;
 		if (fxPlayer != null) {
 			fxPlayer.volume = vol;
 		}
@@ -25,6 +28,6 @@ public class SoundEffectPlayer {
 		if (fxPlayer != null) {
 			return fxPlayer.volume;
 		}
-		return 0f;
+		return volume;
 	}
 }

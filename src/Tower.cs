@@ -114,6 +114,7 @@ public class Tower : Actor
 
 		if(shootTarget==null || shootTarget.monsterProperties.hasDie || !interestMonsters.Contains(shootTarget))
 		{
+			shootTarget=null;
 			float smallestDis=float.MaxValue;
 			for(int i=0;i<interestMonsters.Count;i++)
 			{

@@ -54,7 +54,7 @@ public class TowerProperties : ActorProperties
 		attackSpeed=towerProps.attackSpeed;
 		attackRadius=towerProps.attackRange;
 		// level up
-		hpMax+=towerProps.maxHPIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
+		hp=hpMax+=towerProps.maxHPIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
 		outputHurt+=towerProps.attackIncrement*(MonsterSpawnManager.instance.currGroupNum-1);
 	}
 

@@ -164,6 +164,58 @@ public class TowerDefenseTests : GameTest
     }
 
     [Fact]
+    public void TowerLetsGoOfAMonsterThatLeavesItsRange()
+    {
+        EnterBattle(GameMode.TowerDefense, false);
+        BUNetManager.Instance.CreateServerObject("Prefabs/Monsters/Monster1", new Vector3(0, 0, 6), Quaternion.identity);
+        RunUntil(() => Monsters().Length == 1 && Monsters()[0].monsterProperties.HP < Monsters()[0].monsterProperties.HPMax, 3);
+        Monster monster = Monsters()[0];
+        monster.trans.position = new Vector3(0, 0, 20);
+        PlayerLoop.RunFor(0.5f);
+        float hp = monster.monsterProperties.HP;
+        PlayerLoop.RunFor(3);
+        Assert.Equal(hp, monster.monsterProperties.HP);
+    }
+
+    // Monsters, once born, stand at the given x and z; the hero at (-24, 0, z), out of the tower's range, shoots along +x.
+    static Monster[] Shoot(string effect, int target, float z, params float[] xz)
+    {
+        int before = Monsters().Length;
+        for (int i = 0; i < xz.Length; i += 2)
+            BUNetManager.Instance.CreateServerObject("Prefabs/Monsters/Monster1", new Vector3(-30, 0, -30), Quaternion.identity);
+        RunUntil(() => Monsters().Length == before + xz.Length / 2, 1);
+        PlayerLoop.RunFrame();
+        RunUntil(() => Monsters().All(m => m.stateController.currStateEnum != StateController.StateEnum.MonsterBorn), 3);
+        Monster[] monsters = Monsters().OrderBy(m => m.netId.Value).Skip(before).ToArray();
+        for (int i = 0; i < monsters.Length; i++) monsters[i].trans.position = new Vector3(xz[2 * i], 0, xz[2 * i + 1]);
+        Player.MyHero.trans.position = new Vector3(-24, 0, z);
+        var fly = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(effect), new Vector3(-24, 1, z), Quaternion.identity) as GameObject;
+        var hurt = new HurtData { stateEnum = StateController.StateEnum.Attack, type = HurtData.Type.Physical, damage = 100 };
+        fly.GetComponent<EffectFly>().SetInfo(Player.MyHero, Player.MyHero.actorCombat.attack1, target < 0 ? null : monsters[target], new Vector3(-20, 1, z), hurt, 3);
+        return monsters;
+    }
+
+    static bool Hurt(Monster monster) { return monster.monsterProperties.HP < monster.monsterProperties.HPMax; }
+
+    [Fact]
+    public void ProjectilesHitOnlyTheFirstEnemyTheyTouch()
+    {
+        EnterBattle(GameMode.TowerDefense, false);
+        Monster[] lobbed = Shoot("Effects/Stone", 2, 0, -22, 0, -21, 0, -16, 0);
+        PlayerLoop.RunFor(1);
+        Assert.Equal(new[] { true, false }, new[] { Hurt(lobbed[0]), Hurt(lobbed[1]) });
+
+        // A fan branch stopped on the first monster hurts no second one that walks into it before it goes.
+        Monster[] fanned = Shoot("Effects/FlyArrowFan", -1, 8, -22, 8, -24, 20);
+        RunUntil(() => Hurt(fanned[0]), 1);
+        Vector3 hitAt = fanned[0].trans.position;
+        PlayerLoop.RunFor(0.15f);
+        fanned[1].trans.position = hitAt;
+        PlayerLoop.RunFor(0.2f);
+        Assert.Equal(new[] { true, false }, new[] { Hurt(fanned[0]), Hurt(fanned[1]) });
+    }
+
+    [Fact]
     public void EachRespawnWaitsLongerThanTheLast()
     {
         EnterBattle(GameMode.TowerDefense);

@@ -77,9 +77,9 @@ namespace Net {
 			for (int i = 0; i < NetworkServer.connections.Count; i++) {
 				if (NetworkServer.connections[i] != null) {
 					int connID = NetworkServer.connections[i].connectionId;
-					for (int j = 0; j < NetRoom.instance.playerSyncInfos.Count; j++) {
+					foreach (PlayerSyncInfo syncInfo in NetRoom.instance.playerSyncInfos.Values) {
 						NetworkServer.SendToClient(connID, 
-		                                           CustomMsgType.SendToAllClient, NetRoom.instance.playerSyncInfos[j]);
+		                                           CustomMsgType.SendToAllClient, syncInfo);
 					}
 				}
 			}
