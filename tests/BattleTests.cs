@@ -186,6 +186,14 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void AnAttackBeforeTheHeroIsSetUpDealsNothing()
+    {
+        Player hero = (UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Heroes/LvBu")) as GameObject).GetComponent<Player>();
+        hero.stateController.currStateEnum = StateController.StateEnum.Attack;
+        Assert.Equal(0f, hero.playerProperties.OutputHurt(StateController.StateEnum.Attack, HurtData.Type.Physical));
+    }
+
+    [Fact]
     public void SkillCostsMPAndWaitsForItsCoolDown()
     {
         StartBattle("XiaoQiao", "LvBu");

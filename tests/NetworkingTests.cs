@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -44,6 +45,13 @@ public class NetworkPeer : MarshalByRefObject
     }
 
     public void Leave() { BUNetManager.Instance.Disconnect(); }
+
+    // What UIRoomList does when the player goes back from the room.
+    public void LeaveRoom()
+    {
+        NetRoom.instance.localPlayerSyncInfo.isRemove = true;
+        Net.Networking.instance.SendPlayerSyncInfoToAll(NetRoom.instance.localPlayerSyncInfo);
+    }
 }
 
 public class NetworkingTests : GameTest
@@ -53,12 +61,17 @@ public class NetworkingTests : GameTest
 
     public NetworkingTests()
     {
-        AppDomain domain = AppDomain.CreateDomain("peer", null, AppDomain.CurrentDomain.SetupInformation);
-        peer = (NetworkPeer)domain.CreateInstanceAndUnwrap(typeof(NetworkPeer).Assembly.FullName, typeof(NetworkPeer).FullName);
+        peer = NewPeer("peer");
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+    }
+
+    static NetworkPeer NewPeer(string name)
+    {
+        AppDomain domain = AppDomain.CreateDomain(name, null, AppDomain.CurrentDomain.SetupInformation);
+        return (NetworkPeer)domain.CreateInstanceAndUnwrap(typeof(NetworkPeer).Assembly.FullName, typeof(NetworkPeer).FullName);
     }
 
     public override void Dispose()
@@ -129,6 +142,28 @@ public class NetworkingTests : GameTest
         RunUntil(() => peer.Kicked);
 
         Assert.True(peer.Kicked);
+    }
+
+    [Fact]
+    public void AnEntryLeftByAKickedPlayerDoesNotStopTheForwarding()
+    {
+        Host(2);
+        peer.Join(port);
+        RunUntil(() => NetRoom.instance != null && NetRoom.instance.playerSyncInfos.Count == 2);
+        NetworkPeer third = NewPeer("third");
+        third.Join(port);
+        RunUntil(() => { third.Frame(); return third.Kicked && NetRoom.instance.playerSyncInfos.ContainsKey(2); });
+        peer.LeaveRoom();
+        RunUntil(() => !NetRoom.instance.playerSyncInfos.ContainsKey(1));
+
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        Net.Networking.instance.SendPlayerSyncInfoToAll(NetRoom.instance.localPlayerSyncInfo);
+        for (int i = 0; i < 10; i++) PlayerLoop.RunFrame();
+        Console.SetOut(console);
+        third.Leave();
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
