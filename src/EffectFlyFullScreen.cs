@@ -56,7 +56,7 @@ public class EffectFlyFullScreen : EffectFly
 	
 	protected override void OnTriggerEnter(Collider other)
 	{
-		if (createHitOnTrigger)
+		if (createHitOnTrigger && canFly)
 		{
 			Actor target = other.GetComponent<Actor>();
 			if (target &&  target.GetTeam() != shooter.GetTeam())

@@ -110,9 +110,9 @@ public class UIBattle : MonoBehaviour {
 
 	void ServerDidReceiveQuitRequest() {
 		int uid = 0;
-		for (int i = 0; i < SoltaRen.NetRoom.instance.playerSyncInfos.Count; i++) {
-			if (SoltaRen.NetRoom.instance.playerSyncInfos[i].playerUid != Player.MyHero.uid) {
-				uid = SoltaRen.NetRoom.instance.playerSyncInfos[i].playerUid;
+		foreach (var playerSyncInfo in SoltaRen.NetRoom.instance.playerSyncInfos.Values) {
+			if (playerSyncInfo.playerUid != Player.MyHero.uid) {
+				uid = playerSyncInfo.playerUid;
 				break;
 			}
 		}

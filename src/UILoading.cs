@@ -17,9 +17,8 @@ public class UILoading : MonoBehaviour
 
     void Start()
     {
-        for (int i = 0; i < SoltaRen.NetRoom.instance.playerSyncInfos.Count; i++)
+        foreach (var item in SoltaRen.NetRoom.instance.playerSyncInfos.Values)
         {
-            var item = SoltaRen.NetRoom.instance.playerSyncInfos[i];
             if (item.isMine)
             {
                 heroCard.photo.sprite = SoltaRen.HeroResources.CardSprite(item.heroId);
