@@ -168,7 +168,7 @@ public class TowerDefenseTests : GameTest
     {
         EnterBattle(GameMode.TowerDefense, false);
         BUNetManager.Instance.CreateServerObject("Prefabs/Monsters/Monster1", new Vector3(0, 0, 6), Quaternion.identity);
-        RunUntil(() => Monsters().Length == 1 && Monsters()[0].monsterProperties.HP < Monsters()[0].monsterProperties.HPMax, 3);
+        RunUntil(() => Monsters().Length == 1 && Hurt(Monsters()[0]), 3);
         Monster monster = Monsters()[0];
         monster.trans.position = new Vector3(0, 0, 20);
         PlayerLoop.RunFor(0.5f);
