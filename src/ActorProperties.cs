@@ -55,7 +55,7 @@ public partial class ActorProperties : NetworkBehaviour {
 	{
 		get{ return 0f;}
 	}
-	internal virtual float NeedMP(int num)
+	internal virtual float NeedMP(int skillNum)
 	{
 		return 0f;
 	}

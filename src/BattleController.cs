@@ -37,7 +37,7 @@ public partial class BattleController : NetworkBehaviour
     /// -1 means no winner yet. It becomes 0 or 1 when a kill reaches the winning score or a player
     /// quits.
     /// </summary>
-    private int winTeam = -1;
+    private int winTeam = Team.kUnknownTeam;
 
     internal static bool hasGameOver;
 
@@ -100,11 +100,11 @@ public partial class BattleController : NetworkBehaviour
 			Debug.LogWarning("[Server] function 'Player BattleController::GetPlayerOnServerById(System.Int32)' called on client");
 			return default(Player);
 		}
-		foreach (Player allPlayer in this.allPlayers)
+		foreach (Player player in this.allPlayers)
 		{
-			if (allPlayer.uid == id)
+			if (player.uid == id)
 			{
-				return allPlayer;
+				return player;
 			}
 		}
 		return null;
@@ -142,7 +142,7 @@ public partial class BattleController : NetworkBehaviour
             {
                 this.battleState.SetBattleState(BattleState.kBattleStateEnded);
                 this.winTeam = killerTeam;
-                CallRpcEndBattle(killerTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
+                CallRpcEndBattle(killerTeam, this.battleScore.GetTeamScore(Team.kBlueTeam), this.battleScore.GetTeamScore(Team.kRedTeam));
             }
         }
         else
@@ -164,13 +164,13 @@ public partial class BattleController : NetworkBehaviour
         hasPlayerReadToFight = true;
 
         // A uid already in allPlayers only gets a warning, so no player is counted twice.
-        Player playerOnServerById = this.GetPlayerOnServerById(playerUid);
-		if (playerOnServerById == null)
+        Player player = this.GetPlayerOnServerById(playerUid);
+		if (player == null)
 		{
 			// If this lookup fails nothing is added, but the count check below still runs.
-			playerOnServerById = Player.GetPlayerByUid(playerUid);
-			if (playerOnServerById ){
-				this.allPlayers.Add(playerOnServerById);
+			player = Player.GetPlayerByUid(playerUid);
+			if (player ){
+				this.allPlayers.Add(player);
             }
 			else{
 				Debug.LogError("Failed to get player: " + playerUid);
@@ -218,26 +218,26 @@ public partial class BattleController : NetworkBehaviour
         Player player = this.GetPlayerOnServerById(playerUid);
         if (player != null)
         {
-            if (player.GetTeam() == 0)
+            if (player.GetTeam() == Team.kBlueTeam)
             {
-                this.winTeam = 1;
+                this.winTeam = Team.kRedTeam;
             }
             else
             {
-                this.winTeam = 0;
+                this.winTeam = Team.kBlueTeam;
             }
         }
         else
         {
             Debug.LogWarning("Player not found on server, uid: " + playerUid);
-            this.winTeam = -1;
+            this.winTeam = Team.kUnknownTeam;
         }
 
         // Scores are sent as they stand, so a quit can end a match below the winning score.
         if (this.battleState.IsEnded() == false)
         {
             this.battleState.SetBattleState(BattleState.kBattleStateEnded);
-            CallRpcEndBattle(this.winTeam, this.battleScore.GetTeamScore(0), this.battleScore.GetTeamScore(1));
+            CallRpcEndBattle(this.winTeam, this.battleScore.GetTeamScore(Team.kBlueTeam), this.battleScore.GetTeamScore(Team.kRedTeam));
         }
     }
 
@@ -322,21 +322,21 @@ public partial class BattleController : NetworkBehaviour
 
 		// Both players are looked up among ready players only. A kill that involves someone who
 		// never reported ready is logged and dropped without scoring.
-		Player playerOnServerById = this.GetPlayerOnServerById(killerUid);
-		Player playerOnServerById2 = this.GetPlayerOnServerById(deadPlayerUid);
-		if (playerOnServerById == null || playerOnServerById2 == null)
+		Player killer = this.GetPlayerOnServerById(killerUid);
+		Player deadPlayer = this.GetPlayerOnServerById(deadPlayerUid);
+		if (killer == null || deadPlayer == null)
 		{
 			Debug.LogError(string.Concat(new object[]
 			{
 				"Failed to find players on server! Killer: ",
-				playerOnServerById,
+				killer,
 				"; dead: ",
-				playerOnServerById2
+				deadPlayer
 			}));
 		}
 		else
 		{
-			this.PlayerDidKillPlayer(playerOnServerById, playerOnServerById2);
+			this.PlayerDidKillPlayer(killer, deadPlayer);
 		}
     }
 
@@ -348,10 +348,10 @@ public partial class BattleController : NetworkBehaviour
 			Debug.LogWarning("[Server] function 'System.Void BattleController::MonsterKillPlayerOnServer(System.Int32)' called on client");
 			return;
 		}
-		Player playerOnServerById = this.GetPlayerOnServerById(deadPlayerUid);
-		if (playerOnServerById == null)
+		Player deadPlayer = this.GetPlayerOnServerById(deadPlayerUid);
+		if (deadPlayer == null)
 		{
-			Debug.LogError("Failed to find players on server! Dead: " + playerOnServerById);
+			Debug.LogError("Failed to find players on server! Dead: " + deadPlayer);
 		}
 		else
 		{

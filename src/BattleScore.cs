@@ -5,6 +5,7 @@
  * RpcUpdateScoreOnClient, sent from each increase. The server-only methods return 0 or false after
  * a warning when no server is active.
  */
+using SoltaRen;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -45,11 +46,11 @@ public partial class BattleScore : NetworkBehaviour
             return 0;
         }
 
-        if (team == 0)
+        if (team == Team.kBlueTeam)
         {
             return blueScore;
         }
-        else if (team == 1)
+        else if (team == Team.kRedTeam)
         {
             return redScore;
         }
@@ -71,11 +72,11 @@ public partial class BattleScore : NetworkBehaviour
         }
 
         int score = 0;
-        if (team == 0)
+        if (team == Team.kBlueTeam)
         {
             score = ++this.blueScore;
         }
-        else if (team == 1)
+        else if (team == Team.kRedTeam)
         {
             score = ++this.redScore;
         }
@@ -104,11 +105,11 @@ public partial class BattleScore : NetworkBehaviour
             return false;
         }
 
-        if (team == 0)
+        if (team == Team.kBlueTeam)
         {
             return blueScore >= kWinScore;
         }
-        else if (team == 1)
+        else if (team == Team.kRedTeam)
         {
             return redScore >= kWinScore;
         }
@@ -123,11 +124,11 @@ public partial class BattleScore : NetworkBehaviour
     public void RpcUpdateScoreOnClient(int score, int team)
     {
         // Teams other than 0 or 1 change nothing on clients.
-        if (team == 0)
+        if (team == Team.kBlueTeam)
         {
             UIBattle.instance.SetBlueScore(score);
         }
-        else if (team == 1)
+        else if (team == Team.kRedTeam)
         {
             UIBattle.instance.SetRedScore(score);
         }

@@ -23,7 +23,7 @@ public class BattleState : NetworkBehaviour
 	/// <summary>
 	/// Not synced. Only the server's copy is kept current, which is why IsEnded is server-only.
 	/// </summary>
-	private int currentState = -1;
+	private int currentState = kBattleStateUnknown;
 
 	[SyncEvent]
 	public event StateChangeDelegate EventStateChange;

@@ -187,16 +187,16 @@ public partial class PlayerProperties : ActorProperties
         {
             switch (skill.damageType)
             {
-                case 0:
+                case HeroSkill.kDamageTypeNone:
                     type = HurtData.Type.None;
                     break;
-                case 1:
+                case HeroSkill.kDamageTypePhysical:
                     type = HurtData.Type.Physical;
                     break;
-                case 2:
+                case HeroSkill.kDamageTypeMagical:
                     type = HurtData.Type.Magical;
                     break;
-                case 3:
+                case HeroSkill.kDamageTypeReal:
                     type = HurtData.Type.Real;
                     break;
             }
@@ -306,22 +306,22 @@ public partial class PlayerProperties : ActorProperties
     /// <summary>
     /// 技能冷却时间
     /// </summary>
-    internal int SkillCD(int num)
+    internal int SkillCD(int skillNum)
     {
         if (Application.isEditor)
         {
             return 2;
         }
 
-        return Mathf.CeilToInt(skills[num - 1].coolDownTime);
+        return Mathf.CeilToInt(skills[skillNum - 1].coolDownTime);
     }
 
     /// <summary>
     /// 每个技能点需要的消耗量
     /// </summary>
-    internal override float NeedMP(int num)
+    internal override float NeedMP(int skillNum)
     {
-        return skills[num - 1].mpCost;
+        return skills[skillNum - 1].mpCost;
     }
 
     /// <summary>
@@ -383,7 +383,7 @@ public partial class PlayerProperties : ActorProperties
             extraData.userName = NetRoom.instance.currHeroInfo.name;
         }
         //如果自己是服务器主机，发送给其他主机的时候声明自己是0队伍，否则是1队伍
-        extraData.team = NetworkServer.active ? 0 : 1;
+        extraData.team = NetworkServer.active ? Team.kBlueTeam : Team.kRedTeam;
         extraData.maxHP = properties.maxHP;
         extraData.maxMP = properties.maxMP;
         CallCmdInitPropertiesToServer(extraData);

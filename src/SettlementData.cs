@@ -17,7 +17,7 @@ public class SettlementData : MonoBehaviour
 
 	private int _blueScore;
 	private int _redScore;
-	private int _winTeam = (int)Team.kUnknownTeam;
+	private int _winTeam = Team.kUnknownTeam;
 	
 	private PlayerData bluePlayer;
 	private PlayerData redPlayer;
@@ -59,12 +59,12 @@ public class SettlementData : MonoBehaviour
 	public void AddPlayer(PlayerSyncInfo info)
 	{
 		int team = info.team;
-		if (team == (int)Team.kBlueTeam)
+		if (team == Team.kBlueTeam)
 		{
 			Debug.Log("Settle blue player");
 			bluePlayer = GetDataFromPlayerInfo(info);
 		}
-		else if (team == (int)Team.kRedTeam)
+		else if (team == Team.kRedTeam)
 		{
 			Debug.Log("Settle red player");
 			redPlayer = GetDataFromPlayerInfo(info);
@@ -111,11 +111,11 @@ public class SettlementData : MonoBehaviour
 	{
 		if (bluePlayer.isMe)
 		{
-			return (_winTeam == (int)Team.kBlueTeam);
+			return (_winTeam == Team.kBlueTeam);
 		}
 		else
 		{
-			return (_winTeam == (int)Team.kRedTeam);
+			return (_winTeam == Team.kRedTeam);
 		}
 	}
 
