@@ -389,8 +389,7 @@ public class BtnSkill : MonoBehaviour, IDragHandler, IEventSystemHandler
             var dist = Vector2.Distance(joystickBar.anchoredPosition, Vector2.zero);
             if (dist >= maxDistance)
             {
-                var pos2 = joystickBar.anchoredPosition * maxDistance / dist;
-                joystickBar.anchoredPosition = pos2;
+                joystickBar.anchoredPosition = joystickBar.anchoredPosition * maxDistance / dist;
             }
 
             //Calculate radian

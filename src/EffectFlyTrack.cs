@@ -31,12 +31,9 @@ public class EffectFlyTrack : EffectFly
 		{
 			if (target)
 			{
-				if (target)
-				{
-					// targetPos keeps the last position, so losing the target continues the flight
-					// toward where it was.
-					targetPos = target.HurtPos;
-				}
+				// targetPos keeps the last position, so losing the target continues the flight
+				// toward where it was.
+				targetPos = target.HurtPos;
 				trans.position = Vector3.MoveTowards(trans.position, targetPos, speed * Time.deltaTime);
 			}
 			else

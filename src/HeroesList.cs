@@ -72,9 +72,7 @@ public class HeroesList : MonoBehaviour
     /// </summary>
     private void ShowDialogToActiveHeros()
     {
-#pragma warning disable 0168
-        var dialog = DialogConfirm.Show(Resources.Load<GameObject>("Prefabs/UI/DialogNoHero"), "您尚未激活任何英雄！", CheckHeros, BackToMenu);
-#pragma warning restore 0168
+        DialogConfirm.Show(Resources.Load<GameObject>("Prefabs/UI/DialogNoHero"), "您尚未激活任何英雄！", CheckHeros, BackToMenu);
     }
 
     private void CheckHeros()

@@ -236,9 +236,9 @@ public class PanelRoomList : MonoBehaviour
     /// <returns></returns>
     private bool AppVersionMatch(HostBroadcast.Host host)
     {
-        bool b1 = Fancy.AppInfoReader.GetAppVersion().Equals(host.appVersion);
-        bool b2 = Fancy.AppInfoReader.GetAppBuildNumber().Equals(host.appBuild);
-        return b1 && b2;
+        bool versionMatches = Fancy.AppInfoReader.GetAppVersion().Equals(host.appVersion);
+        bool buildMatches = Fancy.AppInfoReader.GetAppBuildNumber().Equals(host.appBuild);
+        return versionMatches && buildMatches;
     }
 
     /// <summary>
@@ -289,7 +289,7 @@ public class PanelRoomList : MonoBehaviour
         SoltaRen.NetRoom.instance.localPlayerSyncInfo.userName = UIRoomList.instance.panelRoomList.userName.text;
         SoltaRen.NetRoom.instance.localPlayerSyncInfo.isRemove = false;
         SoltaRen.NetRoom.instance.localPlayerSyncInfo.isRoomCreater = false;
-        SoltaRen.NetRoom.instance.localPlayerSyncInfo.team = 1;
+        SoltaRen.NetRoom.instance.localPlayerSyncInfo.team = SoltaRen.Team.kRedTeam;
         Net.Networking.instance.SendPlayerSyncInfoToAll(SoltaRen.NetRoom.instance.localPlayerSyncInfo);
 
         UIRoomList.instance.ChangeToSelectHero();
@@ -364,7 +364,7 @@ public class PanelRoomList : MonoBehaviour
 
         SoltaRen.NetRoom.instance.localPlayerSyncInfo.isRemove = false;
         SoltaRen.NetRoom.instance.localPlayerSyncInfo.isRoomCreater = true;
-        SoltaRen.NetRoom.instance.localPlayerSyncInfo.team = 0;
+        SoltaRen.NetRoom.instance.localPlayerSyncInfo.team = SoltaRen.Team.kBlueTeam;
         Net.Networking.instance.SendPlayerSyncInfoToAll(SoltaRen.NetRoom.instance.localPlayerSyncInfo);
 
         UIRoomList.instance.ChangeToSelectHero();

@@ -472,10 +472,10 @@ public partial class Player : Actor
 
 	internal void PlaySpawnEffect(int team)
 	{
-		GameObject obj = Resources.Load<GameObject>("Effects/" + (team == 0 ? "RespawnEffectBlue" : "RespawnEffectRed"));
-		if (obj)
+		GameObject effectPrefab = Resources.Load<GameObject>("Effects/" + (team == Team.kBlueTeam ? "RespawnEffectBlue" : "RespawnEffectRed"));
+		if (effectPrefab)
 		{
-			GameObject eff = Instantiate(obj, trans.position, Quaternion.identity) as GameObject;
+			GameObject eff = Instantiate(effectPrefab, trans.position, Quaternion.identity) as GameObject;
 			eff.transform.SetParent(trans, true);
 			Destroy(eff, 1.5f);
 		}

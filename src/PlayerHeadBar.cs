@@ -43,8 +43,7 @@ public class PlayerHeadBar : MonoBehaviour
         if (actor)
         {
             var p = UIBattle.instance.mainCamera.WorldToViewportPoint(actor.trans.position + new Vector3(0, height, 0));
-            Vector2 fp = new Vector2(p.x * 1920 - 960, p.y * 1080 - 540);
-            trans.anchoredPosition = fp;
+            trans.anchoredPosition = new Vector2(p.x * 1920 - 960, p.y * 1080 - 540);
 
             if (hp != actor.actorProperties.HP)
             {
@@ -129,10 +128,10 @@ public class PlayerHeadBar : MonoBehaviour
                 }
             }
             //计算要创建的个数，约hpmax/1000
-            int num = Mathf.FloorToInt(hpMax / cell);
-            line.SetActive(num > 0);
-            lines = new GameObject[num];
-            for (int i = 0; i < num; i++)
+            int lineCount = Mathf.FloorToInt(hpMax / cell);
+            line.SetActive(lineCount > 0);
+            lines = new GameObject[lineCount];
+            for (int i = 0; i < lineCount; i++)
             {
                 if (i == 0)
                 {

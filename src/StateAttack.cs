@@ -209,14 +209,14 @@ class StateAttack : State
                     {
                         for (int i = 0; i < count; i++)
                         {
-                            Actor actortt = actor.atkTargets[i];
-                            if(actortt && actortt.GetTeam() != actor.GetTeam())
+                            Actor target = actor.atkTargets[i];
+                            if(target && target.GetTeam() != actor.GetTeam())
                             {
                                 Vector3 forward = actor.trans.TransformDirection(Vector3.forward);
-                                Vector3 targetDir = actortt.trans.position - actor.trans.position;
+                                Vector3 targetDir = target.trans.position - actor.trans.position;
                                 if(Vector3.Angle(forward, targetDir) < actor.actorCombat.currCombat.fanAngle * 0.5f)
                                 {
-                                    netIds.Add(actortt.GetComponent<NetworkIdentity>().netId.Value);
+                                    netIds.Add(target.GetComponent<NetworkIdentity>().netId.Value);
                                 }
                             }
                         }
@@ -255,14 +255,14 @@ class StateAttack : State
                     {
                         for (int i = 0; i < count; i++)
                         {
-                            Actor actorr = actor.atkTargets[i];
-                            if(actorr && actorr.GetTeam() != actor.GetTeam())
+                            Actor target = actor.atkTargets[i];
+                            if(target && target.GetTeam() != actor.GetTeam())
                             {
                                 Vector3 forward = actor.trans.TransformDirection(Vector3.forward);
-                                Vector3 targetDir = actorr.trans.position - actor.trans.position;
+                                Vector3 targetDir = target.trans.position - actor.trans.position;
                                 if(Vector3.Angle(forward, targetDir) < actor.actorCombat.currCombat.fanAngle * 0.5f)
                                 {
-                                    netIds.Add(actorr.GetComponent<NetworkIdentity>().netId.Value);
+                                    netIds.Add(target.GetComponent<NetworkIdentity>().netId.Value);
                                 }
                             }
                         }

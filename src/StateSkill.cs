@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,8 +5,6 @@ using UnityEngine;
 /// </summary>
 class StateSkill : StateAttack
 {
-	private static Dictionary<string, int> en;
-
 	internal StateSkill (Actor actor, string animationName) : base (actor)
 	{
 		animNames = new string[] { animationName };				// 动画名称

@@ -25,8 +25,8 @@ class StateWalkByAllure : State
 			if (actor.moveToTarget)
 			{
 				UIBattle.instance.heroCtrlUI.LockAllCtrl(true);
-				float distSqr = Vector3.Distance(actor.trans.position, actor.moveToTarget.trans.position);
-				if (distSqr > 1.0f)
+				float distance = Vector3.Distance(actor.trans.position, actor.moveToTarget.trans.position);
+				if (distance > 1.0f)
 				{
 					float angleTemp = Mathf.Atan2(actor.moveToTarget.trans.position.x - actor.trans.position.x,
 					                              actor.moveToTarget.trans.position.z - actor.trans.position.z) * 180.0f / Mathf.PI;

@@ -87,9 +87,9 @@ public class Tower : Actor
 				Quaternion dirEnemy = Quaternion.LookRotation(shootTarget.trans.position - turret.position);
 				turret.rotation = Quaternion.Slerp(turret.rotation, dirEnemy, 10f*Time.deltaTime);
 
-				Vector3 toys = turretBase.eulerAngles;
-				toys.y=turret.eulerAngles.y;
-				turretBase.eulerAngles = toys;
+				Vector3 baseAngles = turretBase.eulerAngles;
+				baseAngles.y=turret.eulerAngles.y;
+				turretBase.eulerAngles = baseAngles;
 			}
 		}
 	}
@@ -138,14 +138,14 @@ public class Tower : Actor
 		{
 			if(AngleToTarget()<shootAngleLimit)
 			{
-				GameObject obj = Instantiate(actorCombat.attack1.hurtEffPrefab, actorCombat.attack1.hurtEffPos.position, Quaternion.identity) as GameObject;
+				GameObject effect = Instantiate(actorCombat.attack1.hurtEffPrefab, actorCombat.attack1.hurtEffPos.position, Quaternion.identity) as GameObject;
 				HurtData hurtData=new HurtData();
 				hurtData.stateEnum=StateController.StateEnum.Attack;
 				hurtData.type=HurtData.Type.Physical;
 				hurtData.skillNum=1;
 				hurtData.damage=towerProperties.OutputHurt(StateController.StateEnum.Attack,HurtData.Type.Physical);
 				hurtData.penetration=0f;
-				obj.GetComponent<EffectFly>().SetInfo(this, actorCombat.attack1, shootTarget,
+				effect.GetComponent<EffectFly>().SetInfo(this, actorCombat.attack1, shootTarget,
 					Vector3.zero, hurtData,towerProperties.AttackRadius(StateController.StateEnum.Attack));
 			}
 			else
