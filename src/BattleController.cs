@@ -98,7 +98,7 @@ public partial class BattleController : NetworkBehaviour
 		if (!NetworkServer.active)
 		{
 			Debug.LogWarning("[Server] function 'Player BattleController::GetPlayerOnServerById(System.Int32)' called on client");
-			return default(Player);
+			return null;
 		}
 		foreach (Player player in this.allPlayers)
 		{
@@ -326,13 +326,7 @@ public partial class BattleController : NetworkBehaviour
 		Player deadPlayer = this.GetPlayerOnServerById(deadPlayerUid);
 		if (killer == null || deadPlayer == null)
 		{
-			Debug.LogError(string.Concat(new object[]
-			{
-				"Failed to find players on server! Killer: ",
-				killer,
-				"; dead: ",
-				deadPlayer
-			}));
+			Debug.LogError("Failed to find players on server! Killer: " + killer + "; dead: " + deadPlayer);
 		}
 		else
 		{
